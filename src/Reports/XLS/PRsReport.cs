@@ -1,0 +1,20 @@
+using System.IO;
+using Vitesse.Data.Skaters;
+using Vitesse.Lib;
+using Vitesse.Options;
+using Vitesse.Competition;
+using Vitesse.Competition.Skaters;
+
+namespace Vitesse.Reports.XLS
+{
+   internal class PRsReport : SkaterBestsReport
+   {
+      /// <summary>
+      /// Personal bests, written with forceZero set, unlike the season-best report.
+      /// </summary>
+      public PRsReport( FileInfo outFile, Competition.Competition competition )
+         : base( outFile, competition, Language.GetInstance()[ "prs" ], (participant) => { return participant.PRs; }, forceZero: true )
+      {
+      }
+   }
+}

@@ -1,0 +1,81 @@
+using Infragistics.Windows.DataPresenter;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+using Vitesse.UI.VModels;
+using Vitesse.UI.Controllers;
+
+namespace Vitesse.UI
+{
+    /// <summary>
+    /// Interaction logic for TrackSetEditor.xaml
+    /// </summary>
+    public partial class TrackSetEditor : UserControl
+    {
+        private ItemsProviderSource trackList;
+
+        public ItemsProviderSource TrackList { get { return this.trackList; } }
+        public TrackSetEditor()
+        {
+            this.InitializeComponent();
+            this.trackList = new ItemsProviderSource(new VModels.TrackListView(false), "Location", "Id");
+        }
+
+        /// <summary>
+        /// Builds a new list on every read. It is empty when nothing is selected, and the delete
+        /// command still decides whether that is allowed.
+        /// </summary>
+        private List<object> SelectedTracks
+        {
+            get
+            {
+                List<object> selected = new List<object>();
+                // Records that are not DataRecords, such as group rows, carry no track and are
+                // skipped.
+                foreach(var record in this.Tracks.SelectedItems.Records)
+                {
+                    DataRecord dr = record as DataRecord;
+                    if(!(dr is null))
+                    {
+                        selected.Add(dr.DataItem);
+                    }
+                }
+                return selected;
+            }
+        }
+
+        private void Add()
+        {
+            // Without a TrackSetEditorController as DataContext, the buttons do nothing.
+            var lsec = this.DataContext as TrackSetEditorController;
+            if (!(lsec is null) && lsec.AddCommand.CanExecute(null))
+            {
+                lsec.AddCommand.Execute(null);
+            }
+        }
+
+        private void Delete()
+        {
+            var lsec = this.DataContext as TrackSetEditorController;
+            if (!(lsec is null))
+            {
+                // The same list goes to CanExecute and Execute, so both see one selection.
+                var selected = this.SelectedTracks;
+                if (lsec.DeleteCommand.CanExecute(selected))
+                {
+                    lsec.DeleteCommand.Execute(selected);
+                }
+            }
+        }
+
+        private void Add_Click(object sender, RoutedEventArgs e)
+        {
+            Add();
+        }
+
+        private void Del_Click(object sender, RoutedEventArgs e)
+        {
+            Delete();
+        }
+    }
+}
