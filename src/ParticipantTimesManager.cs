@@ -9,6 +9,9 @@ using Vitesse.SsrcApi;
 using Vitesse.SsrcApiAsync;
 using Vitesse.UI;
 using Vitesse.Competition.Skaters;
+using Connection = Vitesse.SsrcApiAsync.Connection;
+using ApiResult = Vitesse.SsrcApi.ApiResult;
+using ApiError = Vitesse.SsrcApi.ApiError;
 
 namespace Vitesse
 {

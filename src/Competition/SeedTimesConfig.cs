@@ -65,6 +65,7 @@ namespace Vitesse.Competition
             get { return source; }
             set
             {
+                SetField(ref source, value);
             }
         }
 

@@ -222,8 +222,8 @@ namespace Vitesse.Json
         string family = JsonParser.GetString( skater, keyJson_familyname, null, "" );
         // Given name of the skater
         string given = JsonParser.GetString( skater, keyJson_givenname, null, "" );
-        // Abbreviated name of the skater
-        string display = JsonParser.GetString( skater, keyJson_abbrev, null, "" );
+        // Suffix of the skater's name
+        string display = JsonParser.GetString( skater, keyJson_suffix, null, "" );
         // Date of birth of the skater
         DateTime? dob = JsonParser.GetDate( skater, keyJson_dob, null, false );
         // Name of the club to be displayed with the skater
@@ -1004,7 +1004,6 @@ namespace Vitesse.Json
       
       if (p.Info.DateOfBirth.HasValue)
         json.Add( new JProperty( keyJson_dob, Lib.DateFormatter.DBDate(p.Info.DateOfBirth.Value) ) );
-      // The suffix is written but not read back by ParticipantsFromJson.
       if (!string.IsNullOrWhiteSpace( p.Info.Suffix ))
         json.Add( new JProperty( keyJson_suffix, p.Info.Suffix ) );
       if (!string.IsNullOrWhiteSpace( p.Info.Club ))
@@ -1218,8 +1217,8 @@ namespace Vitesse.Json
       foreach (Competition.Races.PairsRace.Pair pair in pairs)
       {
         JObject jPair = new JObject(new JProperty(keyJson_number, pair.Number));
-        // Pack is left out, so it must be the value that the reader's default of 0 gives.
-        if (pair.Quad != Competition.Races.PairsRace.Pair.QuadFlag.Pack)
+        // None is left out: it is the value that the reader's default of 0 gives.
+        if (pair.Quad != Competition.Races.PairsRace.Pair.QuadFlag.None)
           jPair.Add( new JProperty( keyJson_quad, (int)pair.Quad ) );
 
         if (pair.InnerRacer.Skater != null)

@@ -47,13 +47,12 @@ namespace Vitesse.Lib
         private static AgeClass instance = null;
 
         /// <summary>
-        /// The rt argument is not used; the constructor always starts on Masters rules, and the
-        /// Rules setter stores that choice back into Preferences.
+        /// Starts on the rules rt, and the Rules setter stores that choice back into Preferences.
         /// </summary>
         private AgeClass(RulesType rt)
         {
             rules = new SortedList<byte, AgeClassRule>();
-            Rules = RulesType.Masters;
+            Rules = rt;
         }
 
         public static AgeClass GetInstance()

@@ -17,18 +17,20 @@ namespace Vitesse.Lib
             return "";
         }
 
-        public static string Dates(DateTime? start, DateTime? end, bool shortMonth = false)
+        public static string Dates(DateTime? start, DateTime? end, bool shortMonth = false, bool useLocalized = true)
         {
             if (start != null && end != null)
             {
                 string f = shortMonth ? "MMM" : "MMMM";
+                // Month names follow the current culture, or the invariant one unless localized.
+                CultureInfo culture = useLocalized ? CultureInfo.CurrentCulture : CultureInfo.InvariantCulture;
                 string s = "";
                 // Only calendar dates are compared, so two times on the same day produce a single
                 // date.
                 if (((DateTime)start).Date.CompareTo(((DateTime)end).Date) == 0)
                 {
                     // same date for start and end
-                    s = ((DateTime)start).Day.ToString() + " " + ((DateTime)start).ToString(f, CultureInfo.CurrentCulture) + " " + ((DateTime)start).Year.ToString();
+                    s = ((DateTime)start).Day.ToString() + " " + ((DateTime)start).ToString(f, culture) + " " + ((DateTime)start).Year.ToString();
                 }
                 else
                 {
@@ -39,18 +41,18 @@ namespace Vitesse.Lib
                         if (((DateTime)start).Month == ((DateTime)end).Month)
                         {
                             // same month = "9 - 10 Sep 2011" instead of "9 Sep - 10 Sep 2011"
-                            s = ((DateTime)start).Day.ToString() + " - " + ((DateTime)end).Day.ToString() + " " + ((DateTime)start).ToString(f, CultureInfo.CurrentCulture) + " " + ((DateTime)start).Year.ToString();
+                            s = ((DateTime)start).Day.ToString() + " - " + ((DateTime)end).Day.ToString() + " " + ((DateTime)start).ToString(f, culture) + " " + ((DateTime)start).Year.ToString();
                         }
                         else
                         {
                             // different month
-                            s = ((DateTime)start).Day.ToString() + " " + ((DateTime)start).ToString(f, CultureInfo.CurrentCulture) + " - " + ((DateTime)end).Day.ToString() + " " + ((DateTime)end).ToString(f, CultureInfo.CurrentCulture) + " " + ((DateTime)start).Year.ToString();
+                            s = ((DateTime)start).Day.ToString() + " " + ((DateTime)start).ToString(f, culture) + " - " + ((DateTime)end).Day.ToString() + " " + ((DateTime)end).ToString(f, culture) + " " + ((DateTime)start).Year.ToString();
                         }
                     }
                     else
                     {
                         // different years
-                        s = ((DateTime)start).Day.ToString() + " " + ((DateTime)start).ToString(f, CultureInfo.CurrentCulture) + " " + ((DateTime)start).Year.ToString() + " - " + ((DateTime)end).Day.ToString() + " " + ((DateTime)end).ToString(f, CultureInfo.CurrentCulture) + " " + ((DateTime)end).Year.ToString();
+                        s = ((DateTime)start).Day.ToString() + " " + ((DateTime)start).ToString(f, culture) + " " + ((DateTime)start).Year.ToString() + " - " + ((DateTime)end).Day.ToString() + " " + ((DateTime)end).ToString(f, culture) + " " + ((DateTime)end).Year.ToString();
                     }
                 }
                 return s;

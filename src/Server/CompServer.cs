@@ -325,9 +325,9 @@ namespace Vitesse.Server
         /// </summary>
         private void ClientMessageOptionsHandle(CompServClient client, JObject options)
         {
-            client.SendCompInfo = JsonParser.GetBool(options, key_info, defaultValue: true);
-            client.SendParticipants = JsonParser.GetBool(options, key_skaters, defaultValue: true);
-            client.SendRaces = JsonParser.GetBool(options, key_races, defaultValue: true);
+            client.SendCompInfo = JsonParser.GetBool(options, key_info, fallback: true);
+            client.SendParticipants = JsonParser.GetBool(options, key_skaters, fallback: true);
+            client.SendRaces = JsonParser.GetBool(options, key_races, fallback: true);
         }
 
 

@@ -23,7 +23,8 @@ namespace Vitesse.SsrcApi
             xml
         }
 
-        private const string baseUrl = "https://speedskatingresults.com/api/";
+        // The service's base URL comes from the settings, so runs here can point it at this machine.
+        private static string baseUrl { get { return Properties.Settings.Default.SsrcApiBaseUrl; } }
         public const ApiType ApiDefault = ApiType.json;
 
         public ApiType Api { get; private set; }

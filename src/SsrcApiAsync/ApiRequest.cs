@@ -10,7 +10,8 @@ namespace Vitesse.SsrcApiAsync
 {
     internal abstract class ApiRequest
     {
-        private const string baseUrl = "https://speedskatingresults.com/api/";
+        // The service's base URL comes from the settings, so runs here can point it at this machine.
+        private static string baseUrl { get { return Properties.Settings.Default.SsrcApiBaseUrl; } }
         public enum ApiType
         {
             json,

@@ -57,9 +57,7 @@ namespace Vitesse.SsrcApiAsync
 
         public AppVersionsResult(uint major, uint minor, uint build, string notes)
         {
-            // Components above int.MaxValue would turn negative in the cast, and Version rejects
-            // negative values.
-            Version = new Version((int)major, (int)minor, (int)build);
+            Version = new Version(major, minor, build);
             Notes = notes;
         }
     }

@@ -7,7 +7,6 @@ using Vitesse.Lib;
 using Vitesse.Data;
 using Vitesse.Server;
 using Vitesse.Competition.Skaters;
-using Vitesse.Club;
 
 namespace Vitesse.Competition.Races
 {

@@ -8,7 +8,6 @@ using Newtonsoft.Json;
 
 using Vitesse.Data;
 
-using Vitesse.Converters;
 using Vitesse.Competition.Skaters;
 
 namespace Vitesse.Competition.Races

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Linq;
-using Vitesse.Competition.Events;
 using Vitesse.Competition.Races;
 using Vitesse.Data;
 using Vitesse.Lib;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
-using Vitesse.Competition.Events;
 using Vitesse.Competition.Races;
 using Vitesse.Data;
 using Vitesse.Lib;

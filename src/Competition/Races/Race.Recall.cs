@@ -6,7 +6,6 @@ using Vitesse.Competition.Races;
 using Newtonsoft.Json;
 using Vitesse.Competition.Skaters;
 using Vitesse.Lib;
-using Vitesse.Competition.Events;
 
 namespace Vitesse.Competition.Races
 {

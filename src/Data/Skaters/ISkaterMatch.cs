@@ -15,6 +15,13 @@ namespace Vitesse.Data.Skaters
         DateTime? DateOfBirth { get; }
         string AgeClass { get; }
     }
+
+    /// <summary>
+    /// A list of skaters that imported skaters are matched against.
+    /// </summary>
+    interface ISkaterMatchList<TMatch> : System.Collections.Generic.IEnumerable<TMatch> where TMatch : ISkaterMatch
+    {
+    }
 }
 
 namespace Vitesse.Competition.Skaters
@@ -25,5 +32,12 @@ namespace Vitesse.Competition.Skaters
     interface ISkaterMatchNum : Vitesse.Data.Skaters.ISkaterMatch
     {
         uint RaceNumber { get; }
+    }
+
+    /// <summary>
+    /// A list of skaters that imported skaters are matched against, also by race number.
+    /// </summary>
+    interface ISkaterMatchListNum<TMatch> : Vitesse.Data.Skaters.ISkaterMatchList<TMatch> where TMatch : ISkaterMatchNum
+    {
     }
 }

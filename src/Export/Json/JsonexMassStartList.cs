@@ -2,8 +2,6 @@ using Newtonsoft.Json.Linq;
 
 using Vitesse.Competition.Races.MassStart;
 using Vitesse.Competition.Skaters;
-using Vitesse.Competition.Participants.Racers;
-using Vitesse.Competition.Participants.Racers.Pairs;
 
 namespace Vitesse.Export.Json
 {

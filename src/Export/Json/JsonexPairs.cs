@@ -2,8 +2,6 @@ using Newtonsoft.Json.Linq;
 
 using Vitesse.Competition.Races.PairsRace;
 using Vitesse.Competition.Skaters;
-using Vitesse.Competition.Participants.Racers;
-using Vitesse.Competition.Participants.Racers.Pairs;
 
 namespace Vitesse.Export.Json
 {
@@ -27,7 +25,7 @@ namespace Vitesse.Export.Json
 						new JProperty(key_number, p.Number));
 				
 				// Quad is only written when not None, as the integer value of the enum.
-				if (p.Quad != Pair.QuadType.None)
+				if (p.Quad != Pair.QuadFlag.None)
 				{
 					pj.Add(new JProperty(key_quad, (int)p.Quad));
 				}

@@ -1,6 +1,5 @@
 using System.IO;
 using Vitesse.Options;
-using Vitesse.Competition.Seedings;
 using Vitesse.Competition;
 using OfficeOpenXml;
 using OfficeOpenXml.Style;

@@ -9,7 +9,6 @@ using Vitesse.Competition.Skaters;
 using Vitesse.Lib;
 using Vitesse.Options;
 using System.Drawing;
-using Vitesse.Data.Results;
 using Vitesse.Competition;
 
 namespace Vitesse.Reports.XLS

@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using Vitesse.Competition;
 using Vitesse.Competition.Races;
-using Vitesse.Competition.Races.IndividualDistanceRace;
 using Vitesse.Competition.Races.MassStart;
 using Vitesse.Competition.Races.PairsRace;
 using Vitesse.Competition.Races.TeamRaces;

@@ -11,7 +11,7 @@ namespace Vitesse.Reports.XLS
 	/// This is the base for report sheets. Subclasses fill Columns in DefineColumns and write rows
 	/// below the page header, tracking the next free row in Row.
 	/// </summary>
-	internal abstract class Worksheet
+	internal abstract partial class Worksheet
 	{
 		#region Public Properties
 

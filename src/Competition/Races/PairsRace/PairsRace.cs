@@ -1,10 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
-using Infragistics.Controls.Layouts.Primitives;
-using Vitesse.Competition.Races.Results;
 using Vitesse.Competition.Skaters;
 using Vitesse.Data;
-using static Vitesse.Competition.Race;
 
 namespace Vitesse.Competition.Races.PairsRace
 {
