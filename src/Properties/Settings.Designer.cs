@@ -467,5 +467,37 @@ namespace Vitesse.Properties {
                 this["SsrcApiBaseUrl"] = value;
             }
         }
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        public System.String DrawWindowDimensions {
+            get {
+                return ((System.String)(this["DrawWindowDimensions"]));
+            }
+            set {
+                this["DrawWindowDimensions"] = value;
+            }
+        }
+
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        public System.String MassStartDrawWindowDimensions {
+            get {
+                return ((System.String)(this["MassStartDrawWindowDimensions"]));
+            }
+            set {
+                this["MassStartDrawWindowDimensions"] = value;
+            }
+        }
+
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        public System.String RaceReportSetupDimensions {
+            get {
+                return ((System.String)(this["RaceReportSetupDimensions"]));
+            }
+            set {
+                this["RaceReportSetupDimensions"] = value;
+            }
+        }
     }
 }
