@@ -8,7 +8,6 @@ namespace Vitesse.UI
         public CompServStatus()
         //--------------------------------------------------------------------------
         {
-            // The XAML holds only an empty Grid, so the control shows nothing by itself.
             InitializeComponent();
         }
     }

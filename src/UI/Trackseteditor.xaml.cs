@@ -2,23 +2,25 @@ using Infragistics.Windows.DataPresenter;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
+using Vitesse.Competition.Tracks;
 using Vitesse.UI.VModels;
 using Vitesse.UI.Controllers;
 
 namespace Vitesse.UI
 {
     /// <summary>
-    /// Interaction logic for TrackSetEditor.xaml
+    /// Interaction logic for TrackFilterEditor (Trackseteditor.xaml)
     /// </summary>
-    public partial class TrackSetEditor : UserControl
+    public partial class TrackFilterEditor : UserControl
     {
         private ItemsProviderSource trackList;
 
         public ItemsProviderSource TrackList { get { return this.trackList; } }
-        public TrackSetEditor()
+        public TrackFilterEditor()
         {
             this.InitializeComponent();
-            this.trackList = new ItemsProviderSource(new VModels.TrackListView(false), "Location", "Id");
+            this.trackList = new ItemsProviderSource(new TrackListView(false), "Location", "Id");
+            this.ActionList.ItemsSource = TrackFilter.FilterActionDescriptions;
         }
 
         /// <summary>
@@ -46,8 +48,8 @@ namespace Vitesse.UI
 
         private void Add()
         {
-            // Without a TrackSetEditorController as DataContext, the buttons do nothing.
-            var lsec = this.DataContext as TrackSetEditorController;
+            // Without a TrackFilterEditorController as DataContext, the buttons do nothing.
+            var lsec = this.DataContext as TrackFilterEditorController;
             if (!(lsec is null) && lsec.AddCommand.CanExecute(null))
             {
                 lsec.AddCommand.Execute(null);
@@ -56,7 +58,7 @@ namespace Vitesse.UI
 
         private void Delete()
         {
-            var lsec = this.DataContext as TrackSetEditorController;
+            var lsec = this.DataContext as TrackFilterEditorController;
             if (!(lsec is null))
             {
                 // The same list goes to CanExecute and Execute, so both see one selection.

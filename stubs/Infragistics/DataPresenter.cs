@@ -857,6 +857,10 @@ namespace Infragistics.Windows.DataPresenter
 
         public Style LabelPresenterStyle { get; set; }
 
+        public Type EditorType { get; set; }
+
+        public Style EditorStyle { get; set; }
+
         public DataItemUpdateTrigger? DataItemUpdateTrigger { get; set; }
     }
 
