@@ -337,6 +337,28 @@ namespace Vitesse.Properties {
         }
 
         [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("2000-01-01")]
+        public System.DateTime UpdateRemindDate {
+            get {
+                return ((System.DateTime)(this["UpdateRemindDate"]));
+            }
+            set {
+                this["UpdateRemindDate"] = value;
+            }
+        }
+
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        public System.String UpdateSkipVersion {
+            get {
+                return ((System.String)(this["UpdateSkipVersion"]));
+            }
+            set {
+                this["UpdateSkipVersion"] = value;
+            }
+        }
+
+        [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("False")]
         public System.Boolean DrawWindowMaximized {
             get {
