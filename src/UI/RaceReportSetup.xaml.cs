@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using Vitesse.Competition.Races;
-using Vitesse.Competition.Races.Participants;
 using Vitesse.UI.Controllers;
 
 namespace Vitesse.UI {

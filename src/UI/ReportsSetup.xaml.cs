@@ -7,9 +7,6 @@ namespace Vitesse.UI {
 	/// Interaction logic for ReportsSetup.xaml
 	/// </summary>
 	public partial class ReportsSetup : Window {
-		/// <summary>
-		/// Its OK and Cancel buttons are declared only in the XAML.
-		/// </summary>
 		public ReportsSetup() {
 			InitializeComponent();
 		}

@@ -66,7 +66,7 @@ namespace Vitesse.UI.Controllers
 
         private void CommandsBind()
         {
-            SaveCommand = new RelayCommand(Save_Execute);
+            SaveCommand = new RelayCommand(Save_Execute, Save_CanExecute);
         }
 
         private void Save_Execute(object p)
