@@ -1,7 +1,7 @@
 using System.Windows;
 using Vitesse.Competition;
 using Vitesse.Competition.Races.PairsRace;
-using Vitesse.Data.Categories;
+using Vitesse.UI.VModels;
 using vt = Vitesse;
 
 namespace Vitesse.UI.Controllers
