@@ -93,9 +93,7 @@ namespace Vitesse.Reports
 
             dialog.FileName = filename;
             dialog.AddExtension = true;
-            // The default extension follows LastFileFormat, not currentFileFormat, so it can
-            // differ from the preselected filter.
-            dialog.DefaultExt = FileExtensions[LastFileFormat];
+            dialog.DefaultExt = FileExtensions[currentFileFormat];
             dialog.Filter = dialogFilter.FilterString;
             dialog.FilterIndex = dialogFilter.FilterIndex;
             dialog.CheckPathExists = true;

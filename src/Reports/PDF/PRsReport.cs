@@ -12,7 +12,7 @@ namespace Vitesse.Reports.PDF
   class PRsReport : SkaterBestsReport
   {
     public PRsReport(FileInfo outFile, Competition.Competition competition)
-        : base(outFile, competition, Language.GetInstance()["prs"], (Participant participant) => participant.PRs, pdf: true)
+        : base(outFile, competition, Language.GetInstance()["prs"], (Participant participant) => participant.PRs)
     { }
   }
 }

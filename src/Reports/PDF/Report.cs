@@ -68,6 +68,7 @@ namespace Vitesse.Reports.PDF
     protected const float ReportMarginBottom = 18;
     protected const float SeparatorHeight = 0.5f;
     protected const float SeparatorThinHeight = 0.2f;
+    protected const int SeparatorThinRow = PdfPCell.BOTTOM_BORDER;
     protected const float PadLeftDefault = 2;
     protected const float PadRightDefault = 2;
     protected const float PadTopDefault = 2;
@@ -145,7 +146,7 @@ namespace Vitesse.Reports.PDF
         case PaperSize.Letter:
         // Any unrecognised paper size falls back to Letter.
         default:
-          this.PageSize = landscape ? iTextSharp.text.PageSize.LETTER.Rotate() : iTextSharp.text.PageSize.LETTER;
+          this.PageSize = landscape ? iTextSharp.text.PageSize.Letter.Rotate() : iTextSharp.text.PageSize.Letter;
           break;
       }
     }
@@ -240,9 +241,7 @@ namespace Vitesse.Reports.PDF
     {
       Font f;
 
-      // The colour is dropped from the key when colour printing is off, but the font below is
-      // still built with it, so the first caller's colour is the one cached for that size and
-      // style.
+      // The colour is dropped when colour printing is off, from the key and the font alike.
       var fontInfo = new FontInfo(size, style, this.PrintColor ? color : null);
 
       if (this.FontCache.ContainsKey(fontInfo))
@@ -274,10 +273,10 @@ namespace Vitesse.Reports.PDF
         }
 
         // Identity-H with embedding keeps non-Latin characters in names printable.
-        if (color == null)
+        if (fontInfo.Color == null)
           f = FontFactory.GetFont(fontName, "Identity-H", true, size, Font.NORMAL);
         else
-          f = FontFactory.GetFont(fontName, "Identity-H", true, size, Font.NORMAL, color);
+          f = FontFactory.GetFont(fontName, "Identity-H", true, size, Font.NORMAL, fontInfo.Color);
 
         this.FontCache.Add(fontInfo, f);
       }
@@ -291,7 +290,7 @@ namespace Vitesse.Reports.PDF
       paragraph.Font = this.GetFont(size: size, style: style, color: color);
       paragraph.SpacingBefore = spacingBefore;
       paragraph.SpacingAfter = spacingAfter;
-      paragraph.Add(text);
+      paragraph.Add(new Chunk(text, paragraph.Font));
 
       this.Document.Add(paragraph);
     }

@@ -187,41 +187,41 @@ namespace Vitesse.Reports.PDF
             iTextSharp.text.Font smallFont = this.GetFont(8, Font.NORMAL);
             iTextSharp.text.Font dateFont = this.GetFont(8, Font.ITALIC);
 
-            this.WriteTextCell(t, skater.RaceNumber.ToString(), normalFont, colSpan: 1);
-            this.WriteTextCell(t, skater.Info.Name, normalFont, colSpan: 1);
-            this.WriteTextCell(t, skater.Info.Country, normalFont, colSpan: 1);
+            this.WriteTextCell(t, skater.RaceNumber.ToString(), normalFont, columnSpan: 1);
+            this.WriteTextCell(t, skater.Info.Name, normalFont, columnSpan: 1);
+            this.WriteTextCell(t, skater.Info.Country, normalFont, columnSpan: 1);
 
             Data.Skaters.SkaterBests bestTimes = this.GetTimes(skater);
             foreach (Data.RaceDistance distance in Data.RaceDistance.PRMetricDistances)
             {
-                this.WriteTextCell(t, bestTimes[distance].Time.ToString(), normalFont, colSpan: 1, align: Element.ALIGN_CENTER);
+                this.WriteTextCell(t, bestTimes[distance].Time.ToString(), normalFont, columnSpan: 1, horizontalAlignment: Element.ALIGN_CENTER);
             }
 
-            this.WriteTextCell(t, "", smallFont, colSpan: 1);
+            this.WriteTextCell(t, "", smallFont, columnSpan: 1);
             if (this.HaveClubs)
             {
-                this.WriteTextCell(t, skater.Info.Club, smallFont, colSpan: 1, paddingLeft: 5);
+                this.WriteTextCell(t, skater.Info.Club, smallFont, columnSpan: 1, padLeft: 5);
             }
             else
             {
-                this.WriteTextCell(t, "", smallFont, colSpan: 1);
+                this.WriteTextCell(t, "", smallFont, columnSpan: 1);
             }
             // A "?" in the age class is dropped from the printed text.
-            this.WriteTextCell(t, skater.AgeClass.Replace("?", ""), smallFont, colSpan: 1);
+            this.WriteTextCell(t, skater.AgeClass.Replace("?", ""), smallFont, columnSpan: 1);
             foreach (Data.RaceDistance distance in Data.RaceDistance.PRMetricDistances)
             {
-                this.WriteTextCell(t, Lib.DateFormatter.Date(bestTimes[distance].Date, false), dateFont, colSpan: 1, paddingTop: 0, align: Element.ALIGN_CENTER);
+                this.WriteTextCell(t, Lib.DateFormatter.Date(bestTimes[distance].Date, false), dateFont, columnSpan: 1, padTop: 0, horizontalAlignment: Element.ALIGN_CENTER);
             }
             // When the non-PR rows follow, the separator under the first three columns is left off
             // here and drawn under the last row instead, so one skater's block is not split by a
             // line.
             int borderbottom = this.NonPRDistances ? 0 : SeparatorThinRow;
-            this.WriteTextCell(t, " ", smallFont, colSpan: 1, borderBottom: borderbottom);
-            this.WriteTextCell(t, "", smallFont, colSpan: 1, borderBottom: borderbottom);
-            this.WriteTextCell(t, "", smallFont, colSpan: 1, borderBottom: borderbottom);
+            this.WriteTextCell(t, " ", smallFont, columnSpan: 1, border: borderbottom);
+            this.WriteTextCell(t, "", smallFont, columnSpan: 1, border: borderbottom);
+            this.WriteTextCell(t, "", smallFont, columnSpan: 1, border: borderbottom);
             foreach (Data.RaceDistance distance in Data.RaceDistance.PRMetricDistances)
             {
-                this.WriteTextCell(t, bestTimes[distance].Location, smallFont, colSpan: 1, align: Element.ALIGN_CENTER, paddingBottom: 5, borderBottom: SeparatorThinRow);
+                this.WriteTextCell(t, bestTimes[distance].Location, smallFont, columnSpan: 1, horizontalAlignment: Element.ALIGN_CENTER, padBottom: 5, border: SeparatorThinRow);
             }
 
             // These rows reuse the same columns as the PR distances. The " " cell after each loop
@@ -229,32 +229,32 @@ namespace Vitesse.Reports.PDF
             // 9 columns.
             if (this.NonPRDistances)
             {
-                this.WriteTextCell(t, "", normalFont, colSpan: 1);
-                this.WriteTextCell(t, "", normalFont, colSpan: 1);
-                this.WriteTextCell(t, "", normalFont, colSpan: 1);
+                this.WriteTextCell(t, "", normalFont, columnSpan: 1);
+                this.WriteTextCell(t, "", normalFont, columnSpan: 1);
+                this.WriteTextCell(t, "", normalFont, columnSpan: 1);
                 foreach (Data.RaceDistance distance in Data.RaceDistance.NonPRMetricDistances)
                 {
-                    this.WriteTextCell(t, bestTimes[distance].Time.ToString(), normalFont, colSpan: 1, align: Element.ALIGN_CENTER);
+                    this.WriteTextCell(t, bestTimes[distance].Time.ToString(), normalFont, columnSpan: 1, horizontalAlignment: Element.ALIGN_CENTER);
                 }
 
-                this.WriteTextCell(t, " ", normalFont, colSpan: 1);
+                this.WriteTextCell(t, " ", normalFont, columnSpan: 1);
 
-                this.WriteTextCell(t, "", smallFont, colSpan: 1);
-                this.WriteTextCell(t, "", smallFont, colSpan: 1);
-                this.WriteTextCell(t, "", smallFont, colSpan: 1);
+                this.WriteTextCell(t, "", smallFont, columnSpan: 1);
+                this.WriteTextCell(t, "", smallFont, columnSpan: 1);
+                this.WriteTextCell(t, "", smallFont, columnSpan: 1);
                 foreach (Data.RaceDistance distance in Data.RaceDistance.NonPRMetricDistances)
                 {
-                    this.WriteTextCell(t, Lib.DateFormatter.Date(bestTimes[distance].Date, false), dateFont, colSpan: 1, paddingTop: 0, align: Element.ALIGN_CENTER);
+                    this.WriteTextCell(t, Lib.DateFormatter.Date(bestTimes[distance].Date, false), dateFont, columnSpan: 1, padTop: 0, horizontalAlignment: Element.ALIGN_CENTER);
                 }
-                this.WriteTextCell(t, " ", smallFont, colSpan: 1);
-                this.WriteTextCell(t, "", smallFont, colSpan: 1, borderBottom: SeparatorThinRow);
-                this.WriteTextCell(t, "", smallFont, colSpan: 1, borderBottom: SeparatorThinRow);
-                this.WriteTextCell(t, "", smallFont, colSpan: 1, borderBottom: SeparatorThinRow);
+                this.WriteTextCell(t, " ", smallFont, columnSpan: 1);
+                this.WriteTextCell(t, "", smallFont, columnSpan: 1, border: SeparatorThinRow);
+                this.WriteTextCell(t, "", smallFont, columnSpan: 1, border: SeparatorThinRow);
+                this.WriteTextCell(t, "", smallFont, columnSpan: 1, border: SeparatorThinRow);
                 foreach (Data.RaceDistance distance in Data.RaceDistance.NonPRMetricDistances)
                 {
-                    this.WriteTextCell(t, bestTimes[distance].Location, smallFont, colSpan: 1, align: Element.ALIGN_CENTER, paddingBottom: 5, borderBottom: SeparatorThinRow);
+                    this.WriteTextCell(t, bestTimes[distance].Location, smallFont, columnSpan: 1, horizontalAlignment: Element.ALIGN_CENTER, padBottom: 5, border: SeparatorThinRow);
                 }
-                this.WriteTextCell(t, " ", smallFont, borderBottom: SeparatorThinRow);
+                this.WriteTextCell(t, " ", smallFont, border: SeparatorThinRow);
             }
 
             // This counts once per skater, whether the skater took three rows or six.

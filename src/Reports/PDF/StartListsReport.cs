@@ -129,9 +129,8 @@ namespace Vitesse.Reports.PDF
 
 				if (newPage == true)
 				{
-					// The continuation label spans all six columns of the table being closed; in a
-					// seven-column table with clubs it fills the first six cells.
-					WriteTextCell(t, l["cont"], GetFont(8f, (int)FontStyle.Italic), 1, 6, 2, 4, 0f, 0f, 0f, 0f, 0, 0f, null);
+					// The continuation label spans every column of the table being closed.
+					WriteTextCell(t, l["cont"], GetFont(8f, (int)FontStyle.Italic), 1, HaveClubs ? 7 : 6, 2, 4, 0f, 0f, 0f, 0f, 0, 0f, null);
 					Document.Add(t);
 					NewPage();
 					newPage = false;

@@ -10,10 +10,10 @@ namespace Vitesse.Reports.XLS
    internal class PRsReport : SkaterBestsReport
    {
       /// <summary>
-      /// Personal bests, written with forceZero set, unlike the season-best report.
+      /// Personal bests of each participant.
       /// </summary>
       public PRsReport( FileInfo outFile, Competition.Competition competition )
-         : base( outFile, competition, Language.GetInstance()[ "prs" ], (participant) => { return participant.PRs; }, forceZero: true )
+         : base( outFile, competition, Language.GetInstance()[ "prs" ], (participant) => { return participant.PRs; } )
       {
       }
    }

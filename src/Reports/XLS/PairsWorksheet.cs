@@ -57,7 +57,7 @@ namespace Vitesse.Reports.XLS
             this.WriteCell(row, 1, this.Race.Name);
             this.StyleCell(row, 
                            1,
-                           new CellStyle(fontSize: 14f, 
+                           new CellStyle(size: 14f, 
                                          bold: true));
             row++;
 

@@ -180,7 +180,7 @@ namespace Vitesse.Reports.XLS
          int start = row;
 
          WriteCell  ( row, 1, Name );
-         StyleCell  ( row, 1, new CellStyle( fontSize: 14, fontBold: true ) );
+         StyleCell  ( row, 1, new CellStyle( size: 14, bold: true ) );
 
          ++row;
          // A count of zero also takes the plural word, since only counts above one are tested.
@@ -199,7 +199,7 @@ namespace Vitesse.Reports.XLS
             WriteCell( row, rc.ColumnStart, Vitesse.Lib.DateFormatter.DayAndMonth( rc.Date, (rc.ColumnEnd.Position - rc.ColumnStart.Position == 0) ) );
 
             // Alternating shades tell neighbouring date groups apart.
-            StyleCell( row, rc.ColumnStart, new CellStyle( fontBold: true, backgroundColor: (colorIndex++ % 2 == 0) ? Color.LightGray : Color.WhiteSmoke, 
+            StyleCell( row, rc.ColumnStart, new CellStyle( bold: true, background: (colorIndex++ % 2 == 0) ? Color.LightGray : Color.WhiteSmoke, 
                                                            borderBottom: ExcelBorderStyle.Hair,
                                                            horizontalAlignment: ExcelHorizontalAlignment.Center ) );
 
@@ -232,7 +232,7 @@ namespace Vitesse.Reports.XLS
             {
                WriteCell(row, Columns[ RaceKey( race ) ], RaceHeaderText( race ));
                
-               CellStyle style = new CellStyle( fontBold: true, backgroundColor: RaceHeaderColor( race ), wrapText: true );
+               CellStyle style = new CellStyle( bold: true, background: RaceHeaderColor( race ), wrapText: true );
 
                // A hair border on the left of each date's first race marks where a new date group
                // starts.
@@ -247,7 +247,7 @@ namespace Vitesse.Reports.XLS
          }
 
          // Apply formatting to the header rows
-         StyleRange( row - 1, 1, row, Columns[ colKey_DoB ].Position, new CellStyle( fontBold: true, backgroundColor: Color.LightGray ) );
+         StyleRange( row - 1, 1, row, Columns[ colKey_DoB ].Position, new CellStyle( bold: true, background: Color.LightGray ) );
 
          // Doubles the header height so the two-line race text (type, then distance) stays visible
          // with wrapping.
@@ -277,7 +277,7 @@ namespace Vitesse.Reports.XLS
          WriteCell( row, Columns[colKey_Country ], skater.Info.Country );
          // Any "?" in the age class is dropped from the output.
          WriteCell( row, Columns[colKey_AgeClass], skater.AgeClass.Replace("?","") );
-         WriteCell( row, Columns[colKey_DoB     ], Vitesse.Lib.DateFormatter.Date( skater.Info.DateOfBirth, isPDF: false ) );
+         WriteCell( row, Columns[colKey_DoB     ], Vitesse.Lib.DateFormatter.Date( skater.Info.DateOfBirth, shortMonth: false ) );
 
          foreach (RacesForDate rc in racesByDate.Values)
          {

@@ -10,10 +10,10 @@ namespace Vitesse.Reports.XLS
    internal class SBsReport : SkaterBestsReport
    {
       /// <summary>
-      /// Season bests, written with forceZero off, unlike the personal-best report.
+      /// Season bests of each participant.
       /// </summary>
       public SBsReport( FileInfo outFile, Competition.Competition competition )
-         : base( outFile, competition, Language.GetInstance()[ "sbs" ], (participant) => { return participant.SBs; }, forceZero: false )
+         : base( outFile, competition, Language.GetInstance()[ "sbs" ], (participant) => { return participant.SBs; } )
       {
       }
    }

@@ -32,6 +32,28 @@ namespace Vitesse.Reports.XLS
       private SeedTimesConfig     SeedDates { get; set; }
 
       /// <summary>
+      /// The sheet is named for the gender and the distance, as a workbook holds no two sheets of
+      /// one name.
+      /// </summary>
+      public SeedTimesDistanceWorksheet(
+         ExcelPackage               package,
+         CompetitionInfo            competitionInfo,
+         string                     generated,
+         string                     name,
+         SeedTimesConfig            seedDates,
+         ParticipantsView           skaters,
+         RaceDistance               distance )
+         : base( package, competitionInfo, generated, name + " " + distance.ToShortString() )
+      {
+         Skaters   = skaters;
+         HaveClubs = skaters.HaveClubs;
+
+         this.Distance = distance;
+
+         SeedDates      = seedDates;
+      }
+
+      /// <summary>
       /// Write the worksheet
       /// </summary>
       public override void Write()
@@ -65,7 +87,7 @@ namespace Vitesse.Reports.XLS
 
          // Title gives the seed-time window, built from the start and end dates of SeedDates.
          WriteCell( row, 1, Name + " - " + lang["seeds"] + " (" + Vitesse.Lib.DateFormatter.Dates( this.SeedDates.StartDate, this.SeedDates.EndDate, false ) + ")" );
-         StyleCell( row, 1, new CellStyle( fontSize: 14, fontBold: true ) );
+         StyleCell( row, 1, new CellStyle( size: 14, bold: true ) );
 
          ++row;
          WriteCell( row, 1, Skaters.Count.ToString() + " " + (Skaters.Count > 1 ? lang["skaters"] : lang["skater"]) );
@@ -91,7 +113,7 @@ namespace Vitesse.Reports.XLS
          WriteCell( row, Columns[colKey_Competition], lang["comp" ] );
 
          // Apply formatting to the header rows
-         StyleRange(row - 1, 1, row, Columns[colKey_Competition].Position, new CellStyle(fontBold: true, backgroundColor: System.Drawing.Color.LightGray));
+         StyleRange(row - 1, 1, row, Columns[colKey_Competition].Position, new CellStyle(bold: true, background: System.Drawing.Color.LightGray));
 
          ++row;
 
@@ -127,7 +149,7 @@ namespace Vitesse.Reports.XLS
 
          WriteCell( row, Columns[colKey_Time     ], seedTime.Time.TimeXLS );
          WriteCell( row, Columns[colKey_Location ], seedTime.Location );
-         WriteCell( row, Columns[colKey_Date     ], Vitesse.Lib.DateFormatter.Date( seedTime.Date, isPDF: false ) );
+         WriteCell( row, Columns[colKey_Date     ], Vitesse.Lib.DateFormatter.Date( seedTime.Date, shortMonth: false ) );
          WriteCell( row, Columns[colKey_Competition], seedTime.CompetitionName );
 
          return 1;

@@ -96,8 +96,8 @@ namespace Vitesse.Reports.XLS
          var   lang  = Language.GetInstance();
          int   start = row;
          
-         WriteCell  ( row, 1, Name + " - " + lang["seeds"] + " (" + Vitesse.Lib.DateFormatter.Dates( SeedDates.StartDate, SeedDates.EndDate, isPDF: false ) + ")" );
-         StyleCell  ( row, 1, new CellStyle( fontSize: 14, fontBold: true ) );
+         WriteCell  ( row, 1, Name + " - " + lang["seeds"] + " (" + Vitesse.Lib.DateFormatter.Dates( SeedDates.StartDate, SeedDates.EndDate, shortMonth: false ) + ")" );
+         StyleCell  ( row, 1, new CellStyle( size: 14, bold: true ) );
 
          ++row;
          WriteCell  ( row, 1, Skaters.Count.ToString() + " " + (Skaters.Count > 1 ? lang["skaters"] : lang["skater"]) );
@@ -124,7 +124,7 @@ namespace Vitesse.Reports.XLS
          }
 
          // Apply formatting to the header rows
-         StyleRange( row - 1, 1, row, LastColumn.Position, new CellStyle( fontBold: true, backgroundColor: Color.LightGray ) );
+         StyleRange( row - 1, 1, row, LastColumn.Position, new CellStyle( bold: true, background: Color.LightGray ) );
 
          ++row;
 
@@ -150,7 +150,7 @@ namespace Vitesse.Reports.XLS
          WriteCell( row, Columns[colKey_Country ], skater.Info.Country );
          // Any "?" in the age class is dropped, matching the participants sheet.
          WriteCell( row, Columns[colKey_AgeClass], skater.AgeClass.Replace("?","") );
-         WriteCell( row, Columns[colKey_DoB     ], Vitesse.Lib.DateFormatter.Date( skater.Info.DateOfBirth, isPDF: false ) );
+         WriteCell( row, Columns[colKey_DoB     ], Vitesse.Lib.DateFormatter.Date( skater.Info.DateOfBirth, shortMonth: false ) );
 
          foreach (RaceDistance d in Distances)
          {

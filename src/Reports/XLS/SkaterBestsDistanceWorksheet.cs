@@ -30,6 +30,20 @@ namespace Vitesse.Reports.XLS
         private string Header { get; set; }
         private System.Func<Participant, SkaterBests> GetTimes { get; set; }
 
+        /// <summary>
+        /// The sheet name carries the distance, as a workbook holds no two sheets of one name.
+        /// </summary>
+        public SkaterBestsDistanceWorksheet(ExcelPackage package, CompetitionInfo competitionInfo, string generated, string gender, string header, ParticipantsView skaters, System.Func<Participant, SkaterBests> getTimes, RaceDistance distance)
+            : base(package, competitionInfo, generated, gender + " " + distance.ToShortString())
+        {
+            Skaters = skaters;
+            Header = header;
+            GetTimes = getTimes;
+            Distance = distance;
+            // HaveClubs is set here so that it follows the skaters shown on this sheet.
+            HaveClubs = skaters.HaveClubs;
+        }
+
         public override void Write()
         {
             base.Write();
@@ -74,7 +88,7 @@ namespace Vitesse.Reports.XLS
             WriteCell(row, Columns[colKey_Time], lang["time"]);
             WriteCell(row, Columns[colKey_Location], lang["location"]);
             WriteCell(row, Columns[colKey_Date], lang["date"]);
-            StyleRange(row, 1, row, Columns[colKey_Date].Position, new CellStyle(backgroundColour: ColorTranslator.FromHtml("LightGray")));
+            StyleRange(row, 1, row, Columns[colKey_Date].Position, new CellStyle(background: ColorTranslator.FromHtml("LightGray")));
             ++row;
 
             // Freezing at the row after the headings keeps the title, count and column headings

@@ -3,6 +3,7 @@ using Vitesse.Competition;
 using Vitesse.Competition.Skaters;
 using Vitesse.Data;
 using Vitesse.Data.Skaters;
+using Vitesse.Options;
 
 namespace Vitesse.Reports.XLS
 {

@@ -92,7 +92,7 @@ namespace Vitesse.Reports.XLS
                 WriteCell(row, Columns[DistanceKey(distance)], distance.ToShortString());
             }
             // The grey heading band covers columns 1 through the last distance column.
-            StyleRange(row, 1, row, LastColumn.Position, new CellStyle(backgroundColour: ColorTranslator.FromHtml("LightGray")));
+            StyleRange(row, 1, row, LastColumn.Position, new CellStyle(background: ColorTranslator.FromHtml("LightGray")));
             ++row;
 
             return row - startRow;
