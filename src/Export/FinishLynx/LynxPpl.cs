@@ -36,14 +36,19 @@ namespace Vitesse.Export.FinishLynx
             var fileInfo = OpenFile(filename);
             if (fileInfo != null)
             {
-                // The file is written as ASCII, so names are mapped to ASCII first. Any character
-                // left outside ASCII would be written as '?'.
-                using (System.IO.StreamWriter stream = new System.IO.StreamWriter(fileInfo.FullName, false, Encoding.ASCII))
-                {
-                    WriteHeader(stream);
-                    WriteParticipants(stream);
-                    stream.Close();
-                }
+                Write(fileInfo);
+            }
+        }
+
+        internal void Write(System.IO.FileInfo fileInfo)
+        {
+            // The file is written as ASCII, so names are mapped to ASCII first. Any character
+            // left outside ASCII would be written as '?'.
+            using (System.IO.StreamWriter stream = new System.IO.StreamWriter(fileInfo.FullName, false, Encoding.ASCII))
+            {
+                WriteHeader(stream);
+                WriteParticipants(stream);
+                stream.Close();
             }
         }
 

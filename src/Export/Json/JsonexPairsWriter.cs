@@ -53,18 +53,23 @@ namespace Vitesse.Export.Json
         private void Generate(string filename, bool participants = false)
         {
             var fileInfo = OpenFile(filename);
+            // The file is only created after OpenFile has removed any existing file. A null
+            // result means the delete failed and the user was already told.
             if(fileInfo != null)
             {
-                // The file is only created after OpenFile has removed any existing file. A null
-                // result means the delete failed and the user was already told.
-                var competitionJson = JsonexCompetition.ToJson(Competition, Races, participants);
+                Write(fileInfo, participants);
+            }
+        }
 
-                using (StreamWriter stream = new StreamWriter(fileInfo.FullName))
+        internal void Write(FileInfo fileInfo, bool participants)
+        {
+            var competitionJson = JsonexCompetition.ToJson(Competition, Races, participants);
+
+            using (StreamWriter stream = new StreamWriter(fileInfo.FullName))
+            {
+                using (var writer = new JsonTextWriter(stream))
                 {
-                    using (var writer = new JsonTextWriter(stream))
-                    {
-                        competitionJson.WriteTo(writer);
-                    }
+                    competitionJson.WriteTo(writer);
                 }
             }
         }

@@ -31,16 +31,21 @@ namespace Vitesse.Export.Json
             var fileInfo = OpenFile(filename);
             if (fileInfo != null)
             {
-                // No races are passed and participants is true, so this file holds the competition
-                // and its participant list without start lists.
-                var competitionJson = JsonexCompetition.ToJson(Competition, null, true);
+                Write(fileInfo);
+            }
+        }
 
-                using (StreamWriter stream = new StreamWriter(fileInfo.FullName))
+        internal void Write(FileInfo fileInfo)
+        {
+            // No races are passed and participants is true, so this file holds the competition
+            // and its participant list without start lists.
+            var competitionJson = JsonexCompetition.ToJson(Competition, null, true);
+
+            using (StreamWriter stream = new StreamWriter(fileInfo.FullName))
+            {
+                using (var writer = new JsonTextWriter(stream))
                 {
-                    using (var writer = new JsonTextWriter(stream))
-                    {
-                        competitionJson.WriteTo(writer);
-                    }
+                    competitionJson.WriteTo(writer);
                 }
             }
         }
