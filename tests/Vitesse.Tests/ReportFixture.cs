@@ -23,7 +23,7 @@ namespace Vitesse.Tests
     {
         /// <summary>
         /// PDF/Report.cs registers %SystemRoot%\Fonts\arial*.ttf. On Linux the backslashes are part
-        /// of a file name, so SystemRoot is "dir/win" and the fonts are linked as "win\Fonts\…" in dir.
+        /// of a file name, so SystemRoot is "dir/win" and the fonts are copied as "win\Fonts\…" into dir.
         /// </summary>
         static ReportFixture()
         {
