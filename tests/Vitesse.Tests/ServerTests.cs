@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
@@ -86,8 +87,22 @@ namespace Vitesse.Tests
                 Assert.Equal("{\"skaternum\":[{\"old\":3,\"new\":4}]}", next().ToString(Newtonsoft.Json.Formatting.None));
                 Assert.Equal("{\"skaterdel\":[4]}", next().ToString(Newtonsoft.Json.Formatting.None));
 
+                // At most five clients: four more get the snapshot, a sixth is closed at once.
+                var readers = new List<StreamReader>();
+                for (int i = 0; i < 5; i++)
+                {
+                    var more = new TcpClient();
+                    more.Connect(IPAddress.Loopback, server.Port);
+                    more.ReceiveTimeout = 5000;
+                    readers.Add(new StreamReader(more.GetStream()));
+                }
+                for (int i = 0; i < 4; i++)
+                    Assert.StartsWith("{\"competition\"", readers[i].ReadLine());
+                Assert.Null(readers[4].ReadLine());
+
                 server.Enabled = false;
                 Assert.Null(reader.ReadLine());
+                Assert.Null(readers[0].ReadLine());
             }
             finally
             {
