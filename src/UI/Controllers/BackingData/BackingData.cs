@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using Vitesse.Competition.Skaters;
-using Vitesse.Data.SQLite;
 using vt = Vitesse;
 
 namespace Vitesse.UI.Controllers.BackingData
