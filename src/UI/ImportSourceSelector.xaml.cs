@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Vitesse.Model;
 using Vitesse.UI.Controllers;
 
 namespace Vitesse.UI

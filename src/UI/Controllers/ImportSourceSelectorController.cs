@@ -2,13 +2,9 @@ using System.Windows.Data;
 
 using Vitesse.UI;
 using Vitesse.UI.Controllers.BackingData;
-using Vitesse.Data.Factory;
 using Vitesse.Competition;
-using Vitesse.Utilities;
 using Vitesse.Competition.Skaters;
-using Vitesse.Data.Editing;
 using Vitesse.Export;
-using Vitesse.Competition.Ages;
 using Vitesse.Competition.Races.MassStart;
 
 using Infragistics.Windows;
