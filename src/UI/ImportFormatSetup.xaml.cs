@@ -3,9 +3,7 @@ using System.Windows.Controls;
 using Infragistics.Windows.DataPresenter;
 using Infragistics.Windows.DataPresenter.Events;
 using Vitesse.UI.Controllers;
-using Vitesse.BraveTia.Import;
 using System.Windows.Input;
-using Vitesse.Models;
 
 namespace Vitesse.UI
 {
