@@ -1,5 +1,4 @@
 using Vitesse.Competition.Countries;
-using Vitesse.Utilities;
 
 namespace Vitesse.UI.Controllers
 {
