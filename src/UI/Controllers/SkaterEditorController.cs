@@ -6,11 +6,12 @@ using System.Windows.Threading;
 
 using Vitesse.Competition;
 using Vitesse.Competition.Skaters;
-using Vitesse.Competition.Skaters.Participant;
+using static Vitesse.Competition.Skaters.Participant;
 using Vitesse.Competition.Countries;
 using Vitesse.Data;
 using Vitesse.Data.Skaters;
 using Vitesse.Data.Countries;
+using Infragistics.Windows.Editors;
 
 namespace Vitesse.UI.Controllers
 {
@@ -158,10 +159,14 @@ namespace Vitesse.UI.Controllers
             // Init clubs
 
             clubs = new ClubList(this.Competition);
+            Control.Club.ItemsProvider = new ComboBoxItemsProvider() { ItemsSource = clubs };
 
             // Bind UI commands
 
             CommandsBind();
+
+            // The window was bound before the values above were set, so every binding reads again.
+            OnPropertyChanged(string.Empty);
         }
 
         /// <summary>
@@ -345,6 +350,7 @@ namespace Vitesse.UI.Controllers
 
             // Raised so the country combo box reloads after the list is rebuilt.
             OnPropertyChanged("Countries");
+            Control.Country.ItemsProvider = new ComboBoxItemsProvider() { ItemsSource = Countries, DisplayMemberPath = "DisplayName", ValuePath = "Abbrev" };
         }
 
         /// <summary>
