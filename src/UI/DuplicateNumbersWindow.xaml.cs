@@ -1,10 +1,5 @@
 using Infragistics.Windows.DataPresenter;
 using System.Windows;
-using Vitesse.Competitions;
-using Vitesse.Models;
-using Vitesse.Parsers;
-using Vitesse.Skating.Domain;
-using Vitesse.Skating.Domain.Reports;
 
 namespace Vitesse.UI
 {

@@ -10,11 +10,8 @@ using Vitesse.Data.Skaters;
 using Vitesse.Lib;
 using Vitesse.Server;
 using Vitesse.UI.Controllers.BackingData;
-using Vitesse.UI.Forms;
 using System.Windows;
-using Vitesse.Competition.ResultSets;
 using System.Windows.Input;
-using Vitesse.Competition.Skaters.Import;
 
 namespace Vitesse.UI.Controllers
 {
@@ -622,7 +619,7 @@ namespace Vitesse.UI.Controllers
         {
             ParticipantImport window = new ParticipantImport();
             ParticipantImportController controller = new ParticipantImportController(window, Competition);
-            controller.SourceFilter = (Male ? ImportedMatches<SkaterListEntry>.SourceFilterType.MenOnly : ImportedMatches<SkaterListEntry>.SourceFilterType.WomenOnly);
+            controller.SourceFilter = (Male ? ImportedMatches<SkaterListEntry>.SourceFilterType.Men : ImportedMatches<SkaterListEntry>.SourceFilterType.Ladies);
             window.Owner = Window.GetWindow(Control);
             bool? outcome = window.ShowDialog();
             if (outcome == true)
