@@ -92,5 +92,49 @@ namespace Vitesse.Tests
             Assert.Equal(Draw(race), Draw((PairsRace)r.Races.Single()));
             Assert.Equal("Day 1", r.Races.Single().Group.Name);
         }
+
+        [Fact]
+        public void RaceNumbersAreGivenRenumberedAndClashesKept()
+        {
+            var c = NewCompetition();
+            var smithCan = Enter(c, 1003);
+            var anna = Enter(c, 1001);
+            var carla = Enter(c, 1002);
+            var piet = Enter(c, 2001);
+            var smithUsa = Enter(c, 1004, 2);
+            Assert.Equal(new uint[] { 1, 2, 3, 101, 4 }, new[] { smithCan, anna, carla, piet, smithUsa }.Select(p => p.RaceNumber));
+            var clash = c.Participants.DuplicateNumbers.Single();
+            Assert.Equal((2u, smithUsa), (clash.Key, clash.Value.Participants.Single()));
+
+            // Renumbering the women gives them the numbers from the start again, in name order.
+            c.Participants.RaceNumbers.ResetLadies();
+            Assert.Equal(new uint[] { 1, 2, 3, 4 }, new[] { carla, anna, smithCan, smithUsa }.Select(p => p.RaceNumber));
+            Assert.Equal(101u, piet.RaceNumber);
+            Assert.Same(anna, c.Participants.ByNumber(2));
+
+            c.Participants.Remove(smithUsa);
+            Assert.True(c.Participants.DuplicateNumbers.IsEmpty);
+        }
+
+        [Fact]
+        public void PastedParticipantsAreMatchedAndImported()
+        {
+            var c = NewCompetition();
+            var format = new ImportFormat("numbered") { Separator = ';', CommentChars = "#" };
+            foreach (var type in new[] { ImportFormat.ColumnType.RaceNumber, ImportFormat.ColumnType.Name, ImportFormat.ColumnType.IOC,
+                                         ImportFormat.ColumnType.AgeClass, ImportFormat.ColumnType.Club })
+                format.ColumnAdd(new ImportFormat.ColumnInfo(type));
+            ImportFormats.GetInstance().ParticipantsFormat = format;
+            var import = new ImportedParticipants(c);
+
+            import.Paste("# entries\r\n5;de Vries Anna;NED;LSA;Thialf\r\n6;Smith Beth;USA;L;\n\n7;Nobody Here;NED;LSA;\n105;Jansen Piet;NED;MSA;\n");
+            Assert.Equal((4, 3), (import.Count, import.MatchedCount));
+            import.DoImport();
+
+            Assert.Equal("Nobody Here", import.Single().Name);
+            Assert.True(import.UnmatchedPresent);
+            string Entry(Participant p) => $"{p.Id} {p.RaceNumber} {p.Info.Club}";
+            Assert.Equal(new[] { "1001 5 Thialf", "1004 6 ", "2001 105 " }, c.Participants.Select(Entry).OrderBy(s => s));
+        }
     }
 }

@@ -115,11 +115,15 @@ namespace Vitesse.Competition.Skaters
         }
 
         /// <summary>
-        /// Each call to AssignNumber first releases the entrant's own number, so entrants in the
-        /// view take numbers in view order, which is by name.
+        /// All numbers of the view are released first, so entrants in the view take numbers from
+        /// the start in view order, which is by name.
         /// </summary>
         public void Renumber(ParticipantsView view)
         {
+            foreach (Participant participant in view)
+            {
+                RaceNumbers.DeassignNumber(participant);
+            }
             foreach (Participant participant in view)
             {
                 RaceNumbers.AssignNumber(participant);
