@@ -33,17 +33,20 @@ namespace Vitesse.Tests
             return c;
         }
 
-        static Participant Enter(Competition.Competition c, uint id, uint number = 0, string seed500 = null)
+        static Participant Enter(Competition.Competition c, uint id, uint number = 0, string seed = null, ushort distance = 500)
         {
             var p = new Participant(c.Participants, SkaterList.GetInstance()[id], null, number);
-            if (seed500 != null)
-                p.SeedTimes.Add(new SkaterBest(500, seed500));
+            if (seed != null)
+                p.SeedTimes.Add(new SkaterBest(distance, seed));
             c.Participants.Add(p);
             return p;
         }
 
         static string Ids(System.Collections.Generic.IEnumerable<RaceParticipant> skaters)
             => string.Join(",", skaters.Select(s => s.Participant.Id));
+
+        static string PairIds(params RaceParticipant[] skaters)
+            => Ids(skaters.Where(s => s != null).OrderBy(s => s.Participant.Id));
 
         [Fact]
         public void SavedCompetitionReadsBackWhole()
@@ -135,6 +138,188 @@ namespace Vitesse.Tests
             Assert.True(import.UnmatchedPresent);
             string Entry(Participant p) => $"{p.Id} {p.RaceNumber} {p.Info.Club}";
             Assert.Equal(new[] { "1001 5 Thialf", "1004 6 ", "2001 105 " }, c.Participants.Select(Entry).OrderBy(s => s));
+        }
+
+        [Fact]
+        public void PairsRaceBuildsSeedGroupsAndDrawsPairs()
+        {
+            var c = NewCompetition();
+            var race = new PairsRace(c, RaceDistance.Metric500, Race.RaceType.Ladies);
+            c.Races.Add(race);
+            string[] seeds = { "41,00", "39,50", "40,20", "42,10", "38,90", "40,80", null };
+            for (uint i = 0; i < seeds.Length; i++)
+                race.Participants.Add(Enter(c, 1001 + i, 0, seeds[i]));
+            string Groups() => string.Join("|", race.SeedGroups.Select(g => Ids(g.Skaters)));
+            string Draw() => string.Join("|", race.Pairs.Select(p => $"{p.Number}{p.Quad}:{PairIds(p.InnerRacer.Skater, p.OuterRacer.Skater)}"));
+
+            // By size: the unseeded alone first, then slowest first with the short group leading;
+            // the draw fills pairs across the groups.
+            race.SeedGroups.AutoConfig.Size = 4;
+            race.SeedGroups.AutoCreate();
+            Assert.Equal("1007|1004,1001|1006,1003,1002,1005", Groups());
+            race.AutoDraw();
+            Assert.Equal(4, race.Pairs.Count);
+            Assert.Equal(PairIds(race.Participants.ToArray()), PairIds(race.Pairs.SelectMany(p => new[] { p.InnerRacer.Skater, p.OuterRacer.Skater }).ToArray()));
+
+            // By count: the groups keep to their own pairs, an odd group's lone skater first.
+            race.SeedGroups.AutoConfig.Method = SeedGroupsAutoConfig.AutoMethod.Count;
+            race.SeedGroups.AutoCreate();
+            Assert.Equal("1007,1004,1001|1006,1003,1002,1005", Groups());
+            race.DrawMethod = PairDrawMethod.Ordered;
+            race.AutoDraw();
+            Assert.Equal("1None:1007|2None:1001,1004|3None:1003,1006|4None:1002,1005", Draw());
+
+            race.Pairs.ToggleQuads(1, 4);
+            Assert.Equal("1QuadPair1:1007|2QuadPair2:1001,1004|3QuadPair1:1003,1006|4QuadPair2:1002,1005", Draw());
+            race.Pairs.Insert(2);
+            Assert.Equal("1None:1007|2None:|3None:1001,1004|4QuadPair1:1003,1006|5QuadPair2:1002,1005", Draw());
+            race.Pairs.Remove(4);
+            Assert.Equal("1None:1007|2None:|3None:1001,1004|4None:1002,1005", Draw());
+            Assert.Null(race.Participants[1003].Racer);
+            race.Pairs.Invert();
+            Assert.Equal("1None:1002,1005|2None:1001,1004|3None:|4None:1007", Draw());
+
+            // A skater who leaves the competition leaves the race, its seed group and its pair.
+            c.Participants.Remove(c.Participants[1001]);
+            Assert.Equal(("1007,1004|1006,1003,1002,1005", "1None:1002,1005|2None:1004|3None:|4None:1007"), (Groups(), Draw()));
+        }
+
+        [Fact]
+        public void MassStartDrawsStartPositionsAndNumbersHelmets()
+        {
+            var c = NewCompetition();
+            var race = new MassStartRace(c, new RaceDistance(RaceDistance.DistanceCategory.MassStart, 16), Race.RaceType.Men, helmetFirst: 11);
+            c.Races.Add(race);
+            string[] seeds = { "1.50,00", "1.48,00", "1.50,00", null, "1.45,00" };
+            for (uint i = 0; i < seeds.Length; i++)
+                race.Participants.Add(Enter(c, 2001 + i, 0, seeds[i], 1500));
+            string Start() => string.Join("|", race.StartPositions.Select(p => $"{p.Number} {p.Racer.Helmet}"));
+
+            race.AutoDraw();
+            var order = race.StartPositions.Select(p => p.Racer.Skater.Participant.Id).ToList();
+            Assert.Equal(new uint[] { 2005, 2002 }, order.Take(2));
+            Assert.Equal(new uint[] { 2001, 2003 }, order.Skip(2).Take(2).OrderBy(i => i));
+            Assert.Equal(2004u, order.Last());
+            Assert.Equal("1 11|2 12|3 13|4 14|5 15", Start());
+
+            race.HelmetFirst = 21;
+            Assert.Equal("1 21|2 22|3 23|4 24|5 25", Start());
+
+            race.DrawMethod = MassStartDrawMethod.Random;
+            race.AutoDraw();
+            Assert.Equal(PairIds(race.Participants.ToArray()), PairIds(race.StartPositions.Select(p => p.Racer.Skater).ToArray()));
+            Assert.Equal("1 21|2 22|3 23|4 24|5 25", Start());
+        }
+
+        [Fact]
+        public void TeamRaceBuildsNamesAndDrawsTeams()
+        {
+            var c = NewCompetition();
+            var race = new TeamRace(c, new RaceDistance(RaceDistance.DistanceCategory.TeamPursuit, 8), Race.RaceType.Men);
+            c.Races.Add(race);
+            for (int n = 0; n < 3; n++)
+                race.Teams.Add(new Team(race, race.Teams.NumberAssign(0), ""));
+            string[] clubs = { "Club A", "Club A", "Club B", "Club C", "Club A" };
+            int[] teamOf = { 1, 1, 2, 2, 3 };
+            for (uint i = 0; i < clubs.Length; i++)
+            {
+                var p = Enter(c, 2001 + i);
+                p.Info.Club = clubs[i];
+                race.Teams[(uint)teamOf[i]].Skaters.FirstEmpty().Skater = (TeamRaceParticipant)race.Participants.Add(p);
+            }
+            string Names() => string.Join("|", race.Teams.Select(t => t.DisplayName));
+
+            race.Teams.AutoNameByCountry();
+            Assert.Equal("1 Netherlands|2 GER-NOR|3 Canada", Names());
+            race.Teams.AutoNameByClub();
+            Assert.Equal("1 Club A 1|2 Team 2|3 Club A 2", Names());
+            race.Teams.AutoNameByNumber();
+            Assert.Equal("1 Team 1|2 Team 2|3 Team 3", Names());
+
+            // Three teams need two pairs; the odd one out has the first pair to itself.
+            race.AutoDraw();
+            Assert.Equal(2, race.Pairs.Count);
+            Assert.Null(race.Pairs[1].CrossingRacer.Team);
+            Assert.Equal(new uint[] { 1, 2, 3 }, race.Pairs.SelectMany(p => new[] { p.FinishingRacer.Team, p.CrossingRacer.Team })
+                .Where(t => t != null).Select(t => t.Number).OrderBy(n => n));
+        }
+
+        [Fact]
+        public void AgeClassFollowsTheRulesAndTheSeason()
+        {
+            var c = NewCompetition();
+            c.StartDate = new DateTime(2018, 11, 10);
+            var piet = Enter(c, 2001);
+            var carla = Enter(c, 1002);
+            var tom = Enter(c, 2005);
+            var lang = Options.Language.GetInstance();
+            var rules = AgeClass.GetInstance();
+            try
+            {
+                rules.Rules = AgeClass.RulesType.Default;
+                Assert.Equal(new[] { lang["M"] + "SB", lang["L"] + "YD", lang["M"] + "?" }, new[] { piet.AgeClass, carla.AgeClass, tom.AgeClass });
+                rules.Rules = AgeClass.RulesType.Masters;
+                Assert.Equal(lang["M"] + "30", piet.AgeClass);
+                Assert.Equal(AgeClass.RulesType.Masters, Preferences.GetInstance().DefaultAgeClass);
+                c.StartDate = new DateTime(2019, 11, 10);
+                Assert.Equal(lang["L"] + "YC", carla.AgeClass);
+            }
+            finally
+            {
+                rules.Rules = AgeClass.RulesType.Default;
+            }
+        }
+
+        [Theory]
+        [InlineData("participants.skaters[0]", "{ familyname: '', givenname: '' }")]
+        [InlineData("races[0]", "{ participants: [ { id: 999 } ] }")]
+        [InlineData("races[0]", "{ participants: [ { id: 2001 } ] }")]
+        [InlineData("races[0].pairs[0].inner", "{ skater: 2001 }")]
+        [InlineData("races[1].teams[0].skaters[0]", "{ position: 5 }")]
+        [InlineData("seeding", "{ source: 'bogus' }")]
+        [InlineData("seeding.config", "{ method: 'bogus' }")]
+        public void CompetitionFileWithAFaultIsRefused(string path, string fault)
+        {
+            var c = NewCompetition();
+            var ladies = new PairsRace(c, RaceDistance.Metric500, Race.RaceType.Ladies);
+            c.Races.Add(ladies);
+            ladies.Participants.Add(Enter(c, 1001));
+            ladies.SeedGroups.AutoCreate();
+            ladies.AutoDraw();
+            var men = new TeamRace(c, new RaceDistance(RaceDistance.DistanceCategory.TeamPursuit, 8), Race.RaceType.Men);
+            c.Races.Add(men);
+            var team = new Team(men, men.Teams.NumberAssign(0));
+            men.Teams.Add(team);
+            team.Skaters[1].Skater = (TeamRaceParticipant)men.Participants.Add(Enter(c, 2001));
+            var json = JsonCompetition.ToJson(c);
+            JsonCompetition.FromJson((JObject)json.DeepClone());
+
+            ((JObject)json.SelectToken(path)).Merge(JObject.Parse(fault), new JsonMergeSettings { MergeArrayHandling = MergeArrayHandling.Concat });
+            Assert.Throws<JsonParser.ParseError>(() => JsonCompetition.FromJson(json));
+        }
+
+        [Fact]
+        public void ImportFormatKeepsOneColumnOfATypeAndNeedsAName()
+        {
+            var format = new ImportFormat("f");
+            var given = new ImportFormat.ColumnInfo(ImportFormat.ColumnType.GivenName);
+            var family = new ImportFormat.ColumnInfo(ImportFormat.ColumnType.FamilyName);
+            var name = new ImportFormat.ColumnInfo(ImportFormat.ColumnType.Name);
+            var ioc = new ImportFormat.ColumnInfo(ImportFormat.ColumnType.IOC);
+            format.ColumnAdd(given);
+            Assert.Equal("No family name column", format.HasErrors());
+            format.ColumnAdd(family);
+            Assert.Equal((null, false), (format.HasErrors(), format.FamilyNameFirst));
+
+            format.ColumnAdd(ioc);
+            format.ColumnAdd(new ImportFormat.ColumnInfo(ImportFormat.ColumnType.IOC));
+            format.ColumnAdd(name);
+            Assert.Equal(new[] { ImportFormat.ColumnType.Ignore, ImportFormat.ColumnType.Ignore, ImportFormat.ColumnType.Ignore },
+                new[] { given.ColType, family.ColType, ioc.ColType });
+            Assert.Equal((3, 4), (format.ColumnIndex(ImportFormat.ColumnType.IOC), format.ColumnIndex(ImportFormat.ColumnType.Name)));
+
+            format.ColumnRemove(name);
+            Assert.Equal("No name column", format.HasErrors());
         }
     }
 }
