@@ -77,6 +77,21 @@ namespace Vitesse.Tests
             race.Pairs.ToggleQuads(1, 2);
             race.Pairs[2].OuterRacer.Time.TimeStr = "40,50";
 
+            var ms = new MassStartRace(c, new RaceDistance(RaceDistance.DistanceCategory.MassStart, 16), Race.RaceType.Mixed,
+                null, "", 0, null, MassStartDrawMethod.Random, RaceDistance.Metric1000, 31);
+            c.Races.Add(ms);
+            foreach (var p in new[] { anna, carla, ria })
+                ms.Participants.Add(p);
+            ms.AutoDraw();
+            ms.StartPositions[2].Racer.Flag = Racer.Flags.DNF;
+            var tr = new TeamRace(c, new RaceDistance(RaceDistance.DistanceCategory.TeamSprint, 3), Race.RaceType.Ladies, null, "", 0, null, 5);
+            c.Races.Add(tr);
+            for (int n = 0; n < 3; n++)
+                tr.Teams.Add(new Team(tr, tr.Teams.NumberAssign(0), "T" + n));
+            tr.Teams[6].Skaters[2].Skater = (TeamRaceParticipant)tr.Participants.Add(carla);
+            tr.AutoDraw();
+            tr.Pairs[2].CrossingRacer.Time.TimeStr = "1.20,00";
+
             var file = new MemoryStream();
             new CompetitionWriter(file).Write(c);
             var r = new CompetitionReader(new MemoryStream(file.ToArray())).Read();
@@ -92,8 +107,15 @@ namespace Vitesse.Tests
             string Draw(PairsRace pr) => $"{pr.Name} {pr.Date:d} {pr.DrawMethod} {pr.FillPairs} / "
                 + string.Join("|", pr.SeedGroups.Select(g => $"{g.Name} {g.AutoCreated}: {Ids(g.Skaters)}")) + " / "
                 + string.Join("|", pr.Pairs.Select(p => $"{p.Number} {p.Quad} {p.InnerRacer.Skater?.Participant.Id} {p.OuterRacer.Skater?.Participant.Id} {p.OuterRacer.Time}"));
-            Assert.Equal(Draw(race), Draw((PairsRace)r.Races.Single()));
-            Assert.Equal("Day 1", r.Races.Single().Group.Name);
+            Assert.Equal(Draw(race), Draw(r.Races.OfType<PairsRace>().Single()));
+            Assert.Equal("Day 1", r.Races.First().Group.Name);
+            string Ms(MassStartRace m) => $"{m.Name} {m.DrawMethod} {m.SeedDistance} {m.HelmetFirst} / "
+                + string.Join("|", m.StartPositions.Select(p => $"{p.Number} {p.Racer.Helmet} {p.Racer.Skater.Participant.Id} {p.Racer.Flag}"));
+            Assert.Equal(Ms(ms), Ms(r.Races.OfType<MassStartRace>().Single()));
+            string Tr(TeamRace t) => $"{t.Name} {t.Teams.NumberStart} / "
+                + string.Join("|", t.Teams.Select(x => x.DisplayName + ":" + string.Join(",", x.Skaters.Select(k => k.Skater?.Participant.Id)))) + " / "
+                + string.Join("|", t.Pairs.Select(p => $"{p.Number} {p.FinishingRacer.Team?.Number} {p.CrossingRacer.Team?.Number} {p.CrossingRacer.Time}"));
+            Assert.Equal(Tr(tr), Tr(r.Races.OfType<TeamRace>().Single()));
         }
 
         [Fact]
