@@ -145,6 +145,7 @@ namespace Vitesse.Tests
         public void PastedParticipantsAreMatchedAndImported()
         {
             var c = NewCompetition();
+            Enter(c, 1002, 5);
             var format = new ImportFormat("numbered") { Separator = ';', CommentChars = "#" };
             foreach (var type in new[] { ImportFormat.ColumnType.RaceNumber, ImportFormat.ColumnType.Name, ImportFormat.ColumnType.IOC,
                                          ImportFormat.ColumnType.AgeClass, ImportFormat.ColumnType.Club })
@@ -159,7 +160,10 @@ namespace Vitesse.Tests
             Assert.Equal("Nobody Here", import.Single().Name);
             Assert.True(import.UnmatchedPresent);
             string Entry(Participant p) => $"{p.Id} {p.RaceNumber} {p.Info.Club}";
-            Assert.Equal(new[] { "1001 5 Thialf", "1004 6 ", "2001 105 " }, c.Participants.Select(Entry).OrderBy(s => s));
+            // A row whose number is taken comes in after the others and keeps the clash on record.
+            Assert.Equal(new[] { "1001 7 Thialf", "1002 5 ", "1004 6 ", "2001 105 " }, c.Participants.Select(Entry).OrderBy(s => s));
+            var clash = c.Participants.DuplicateNumbers.Single();
+            Assert.Equal((5u, 1001u), (clash.Key, clash.Value.Participants.Single().Id));
         }
 
         [Fact]
