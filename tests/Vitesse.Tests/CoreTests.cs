@@ -59,6 +59,7 @@ namespace Vitesse.Tests
             c.SeedTimesConfig.ISU = true;
             var anna = Enter(c, 1001, 7, "40,12");
             anna.Info.Club = "Thialf";
+            anna.Info.GivenName = "Annie";
             var carla = Enter(c, 1002, 0, "42,50");
             var ria = new Participant(c.Participants, c.Participants.NewSkaterIdAlloc(), false,
                 new Participant.ParticipantInfo("Kok", "Ria", "Jr", "NED", new DateTime(2000, 2, 3), club: "Jaap Eden"));
@@ -102,6 +103,7 @@ namespace Vitesse.Tests
                 (r.SeedTimesConfig.Source, r.SeedTimesConfig.StartDate, r.SeedTimesConfig.EndDate, r.SeedTimesConfig.ISU));
             string Skater(Participant p) => $"{p.Id} {p.RaceNumber} {p.Male} {p.Info.Name} {p.Info.Club} {p.IOC} {p.DateOfBirth:d} {p.SeedTimes[RaceDistance.Metric500].Time}";
             Assert.Equal(c.Participants.Select(Skater).OrderBy(s => s), r.Participants.Select(Skater).OrderBy(s => s));
+            Assert.Contains("DE VRIES Annie Thialf", string.Join("|", r.Participants.Select(Skater)));
             Assert.Contains("KOK Ria (Jr) Jaap Eden", string.Join("|", r.Participants.Select(Skater)));
 
             string Draw(PairsRace pr) => $"{pr.Name} {pr.Date:d} {pr.DrawMethod} {pr.FillPairs} / "
