@@ -82,6 +82,9 @@ namespace Vitesse.Tests
             // As read from the cache before connecting: the countries (a skater entry looks up its
             // country, and the tiny stand-in lists may race) and a skater the service has since
             // omitted.
+            CountryList.GetInstance().Clear();
+            TrackList.GetInstance().Clear();
+            SkaterList.GetInstance().Clear();
             foreach (string country in new[] { "NED", "NOR", "JPN", "KOR", "CAN" })
                 CountryList.GetInstance().Add(0, country, country);
             SkaterList.GetInstance().Add(9, "Old", "Entry", "", "NED", true, null);
