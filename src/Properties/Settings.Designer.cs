@@ -436,6 +436,50 @@ namespace Vitesse.Properties {
         }
 
         [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("False")]
+        public System.Boolean SeedGroupsGridBigFonts {
+            get {
+                return ((System.Boolean)(this["SeedGroupsGridBigFonts"]));
+            }
+            set {
+                this["SeedGroupsGridBigFonts"] = value;
+            }
+        }
+
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("False")]
+        public System.Boolean PairsGridBigFonts {
+            get {
+                return ((System.Boolean)(this["PairsGridBigFonts"]));
+            }
+            set {
+                this["PairsGridBigFonts"] = value;
+            }
+        }
+
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("False")]
+        public System.Boolean TeamPairsGridBigFonts {
+            get {
+                return ((System.Boolean)(this["TeamPairsGridBigFonts"]));
+            }
+            set {
+                this["TeamPairsGridBigFonts"] = value;
+            }
+        }
+
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("False")]
+        public System.Boolean MassStartDrawGridBigFonts {
+            get {
+                return ((System.Boolean)(this["MassStartDrawGridBigFonts"]));
+            }
+            set {
+                this["MassStartDrawGridBigFonts"] = value;
+            }
+        }
+
+        [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("True")]
         public System.Boolean RaceParticipantsGridSortAscending {
             get {

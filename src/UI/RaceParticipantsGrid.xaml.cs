@@ -8,9 +8,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Infragistics.Windows.DataPresenter;
 using Infragistics.Windows.DataPresenter.Events;
-using Vitesse.Competition.Races.Participants;
 using Vitesse.Properties;
-using Vitesse.Utilities;
 
 namespace Vitesse.UI {
 	/// <summary>

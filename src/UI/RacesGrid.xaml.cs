@@ -6,7 +6,6 @@ using Infragistics.Windows.DataPresenter;
 using System.Collections.Generic;
 using Vitesse.UI.Controllers;
 using System.Linq;
-using Vitesse.Competition.Races.Participants;
 using Vitesse.Competition.Races;
 using System.Windows.Input;
 

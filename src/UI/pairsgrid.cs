@@ -5,7 +5,6 @@ using Infragistics.Windows.DataPresenter;
 using Infragistics.Windows.Controls;
 
 using Vitesse.Competition.Races.PairsRace;
-using Vitesse.Competition.Participants;
 using Vitesse.UI.Controllers;
 
 

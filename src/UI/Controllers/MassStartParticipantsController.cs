@@ -9,9 +9,6 @@ using Vitesse.UI;
 using Vitesse.UI.Controllers.BackingData;
 using Vitesse.Competition.Skaters;
 using Vitesse.Competition.Races.MassStart;
-using Vitesse.Competition.Names;
-using Vitesse.Data.Factory;
-using Vitesse.Competition.Ages;
 using Vitesse.Data.Records;
 using Vitesse.Competition.Races;
 

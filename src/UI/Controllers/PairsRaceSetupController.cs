@@ -98,7 +98,7 @@ namespace Vitesse.UI.Controllers
                 // No leaves Race.Type unchanged.
                 if (!Race.ParticipantsGenderValid(value))
                 {
-                    string message = "All " + (value == Race.RaceType.Men ? "ladies" : "men") + " will be removed from race.  Continue?";
+                    string message = "All " + (value == Competition.Races.Race.RaceType.Men ? "ladies" : "men") + " will be removed from race.  Continue?";
                     if(MessageBox.Show(
                         message,
                         "Race Type Changed",

@@ -11,7 +11,6 @@ using Vitesse.Reports;
 using Vitesse.Server;
 using Vitesse.Competition;
 using Vitesse.Competition.Races;
-using Vitesse.Competition.Races.IndRaces;
 using Vitesse.Competition.Races.TeamRaces;
 using Vitesse.UI.Controllers.BackingData;
 

@@ -68,7 +68,7 @@ namespace Vitesse.UI.Controllers.BackingData
 
                 public uint Team { get; private set; }
                 public Time Time { get; private set; }
-                public TeamRacer.Flags Flag { get; private set; }
+                public Racer.Flags Flag { get; private set; }
 
                 public TeamRacerBackup(TeamRacer original)
                 {
