@@ -1,0 +1,14 @@
+using System.Windows.Controls;
+
+namespace Vitesse.UI
+{
+    public partial class CompetitionSetup : UserControl
+    {
+        //--------------------------------------------------------------------------
+        public CompetitionSetup()
+        //--------------------------------------------------------------------------
+        {
+            InitializeComponent();
+        }
+    }
+}
