@@ -41,6 +41,9 @@ namespace Vitesse
                     SetupController.Competition = competition;
                     ParticipantTimes.Competition = competition;
                     CompServer.Competition = competition;
+                    // The skater list's age classes follow the competition's season.
+                    if (competition != null)
+                        Data.Skaters.SkaterList.GetInstance().CompetitionDate = competition.StartDate;
                 }
             }
         }
@@ -345,6 +348,8 @@ namespace Vitesse
         }
         void Competition_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
+            if (e.PropertyName == nameof(Competition.StartDate))
+                Data.Skaters.SkaterList.GetInstance().CompetitionDate = Competition.StartDate;
         }
         private CompServer CompServer { get; set; }
         public bool ServerEnabled
