@@ -140,6 +140,14 @@ namespace Vitesse.Tests
         }
 
         [Fact]
+        public void LatestVersionIsAskedAndOfferedWhenNewer()
+        {
+            var latest = (Vitesse.SsrcApiAsync.AppVersionsResult)new Vitesse.SsrcApiAsync.AppVersionsRequest().Execute().Result;
+            Assert.Equal("5.2.7", latest.Version.ToString());
+            Assert.True(UpdateCheck.UpdateDue(Version.Current(), latest.Version, "", DateTime.MinValue, DateTime.Now));
+        }
+
+        [Fact]
         public void UnknownSkaterAndStoppedServiceGiveErrors()
         {
             Assert.True(Reconnect().IsConnected);
