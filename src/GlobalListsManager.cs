@@ -308,7 +308,8 @@ namespace Vitesse
         }
 
         /// <summary>
-        /// Runs the three list refreshes concurrently and raises SsrcUpdateCompleted once all have
+        /// Runs the country and track refreshes concurrently, the skater refresh once the countries
+        /// are in, and raises SsrcUpdateCompleted once all have
         /// finished, even if some failed. A connect that arrives while a refresh is running is
         /// ignored, not queued. The flag is only safe to check and set without a lock because the
         /// continuations are assumed to resume on the same dispatcher thread.
@@ -319,11 +320,11 @@ namespace Vitesse
             {
                 updateInProgress = true;
 
-                // All three tasks are started before any is awaited, so the lists are fetched in
-                // parallel rather than one after another.
+                // Countries and tracks are fetched in parallel. A skater entry looks up its country
+                // while it is parsed, so the skater list waits for the country list.
                 var countries = CountryListUpdate();
                 var tracks = TrackListUpdate();
-                var skaters = SkaterListUpdate();
+                var skaters = SkaterListUpdate(countries);
 
                 // Each update method sets its status to InProgress before its first await, so this
                 // first report already shows all three lists as in progress.
@@ -405,11 +406,12 @@ namespace Vitesse
             SsrcUpdateStatusUpdate();
         }
 
-        private async Task SkaterListUpdate()
+        private async Task SkaterListUpdate(Task countries)
         {
             skatersStatus = UpdateStatus.InProgress;
             try
             {
+                await countries;
                 await SkaterList.GetInstance().SsrcUpdate();
 
                 // The omitted list is fetched only after the skater list has loaded, and the purge

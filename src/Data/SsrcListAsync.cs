@@ -42,16 +42,21 @@ namespace Vitesse.Data
         }
 
         /// <summary>
-        /// Calls that overlap are skipped while a request is pending. If Execute throws,
-        /// ssrcRequest stays set and blocks every later update.
+        /// Calls that overlap are skipped while a request is pending.
         /// </summary>
         public virtual async Task SsrcUpdate()
         {
             if (ssrcRequest == null)
             {
                 ssrcRequest = SsrcUpdateRequestAlloc();
-                SsrcUpdateCompleted(await ssrcRequest.Execute());
-                ssrcRequest = null;
+                try
+                {
+                    SsrcUpdateCompleted(await ssrcRequest.Execute());
+                }
+                finally
+                {
+                    ssrcRequest = null;
+                }
             }
         }
 

@@ -39,9 +39,11 @@ namespace Vitesse.Tests
     [Collection("Net")]
     public class SsrcApiTests : IClassFixture<StandInFixture>
     {
+        private readonly string baseUrl;
+
         public SsrcApiTests(StandInFixture fixture)
         {
-            Settings.Default.SsrcApiBaseUrl = fixture.Server.BaseUrl;
+            Settings.Default.SsrcApiBaseUrl = baseUrl = fixture.Server.BaseUrl;
         }
 
         private static Connection Reconnect()
@@ -79,15 +81,10 @@ namespace Vitesse.Tests
         [Fact]
         public void ConnectFetchesListsThroughGlobalListsManager()
         {
-            // As read from the cache before connecting: the countries (a skater entry looks up its
-            // country, and the tiny stand-in lists may race) and a skater the service has since
-            // omitted.
+            // No cache: the skater list must wait for the countries its entries look up.
             CountryList.GetInstance().Clear();
             TrackList.GetInstance().Clear();
             SkaterList.GetInstance().Clear();
-            foreach (string country in new[] { "NED", "NOR", "JPN", "KOR", "CAN" })
-                CountryList.GetInstance().Add(0, country, country);
-            SkaterList.GetInstance().Add(9, "Old", "Entry", "", "NED", true, null);
             // Built as its constructor does with no status and no dispatcher: the constructor's
             // signature names WPF's Dispatcher, which doesn't load here.
             var lists = (GlobalListsManager)RuntimeHelpers.GetUninitializedObject(typeof(GlobalListsManager));
@@ -103,6 +100,26 @@ namespace Vitesse.Tests
             Assert.Empty(errors);
             Assert.Equal("Netherlands", CountryList.GetInstance()["NED"].Name);
             Assert.Equal("Calgary", TrackList.GetInstance()[2].Location);
+            Assert.Equal("Jansen", SkaterList.GetInstance()[1].FamilyName);
+
+            // An update that fails while the service is down doesn't block the next one, which
+            // also drops a skater the service has since omitted.
+            using (var stopped = new StandInServer())
+            {
+                stopped.Start();
+                stopped.Stop();
+                Settings.Default.SsrcApiBaseUrl = stopped.BaseUrl;
+            }
+            Assert.ThrowsAny<Exception>(() => SkaterList.GetInstance().SsrcUpdate().GetAwaiter().GetResult());
+            Settings.Default.SsrcApiBaseUrl = baseUrl;
+            SkaterList.GetInstance().Clear();
+            SkaterList.GetInstance().Add(9, "Old", "Entry", "", "NED", true, null);
+            completed.Reset();
+
+            Assert.True(Reconnect().IsConnected);
+            Assert.True(completed.Wait(5000), "timed out");
+
+            Assert.Empty(errors);
             Assert.Equal("Jansen", SkaterList.GetInstance()[1].FamilyName);
             Assert.Null(SkaterList.GetInstance()[9]);
         }
