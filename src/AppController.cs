@@ -123,9 +123,10 @@ namespace Vitesse
             {
                 // Assign the user specified name.
                 competition.FileName.FullName = dialog.FileName;
-                // The path is added to the recent list before the save is attempted.
+                bool saved = CompetitionSave();
+                // Added once the file is written: the recent list keeps only files on disk.
                 Preferences.GetInstance().RecentFiles.Add(dialog.FileName);
-                return CompetitionSave();
+                return saved;
             }
             else
             {
@@ -311,11 +312,11 @@ namespace Vitesse
                     // CompetitionQueryAndSave, and CompetitionInit is skipped.
                     Competition = reader.Read();
                 }
-                Competition.FileName.FullName = filepath;
-                // Init runs only after a successful read and after FullName is set, so each loaded
-                // or new competition gets exactly one set of handlers, matched by
-                // CompetitionCleanup.
+                // Init runs only after a successful read, so each loaded or new competition gets
+                // exactly one set of handlers, matched by CompetitionCleanup. It runs before
+                // FullName is set, so the file's folder is remembered.
                 CompetitionInit();
+                Competition.FileName.FullName = filepath;
                 // add file to recent list
                 Preferences.GetInstance().RecentFiles.Add(filepath);
             }

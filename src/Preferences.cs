@@ -165,7 +165,7 @@ namespace Vitesse
 
 			defaults.ShowClubs = ShowClubs;
 
-			defaults.TrackFilter = JsonTrackFilter.ToJson(trackFilter).ToString(Newtonsoft.Json.Formatting.None);
+			defaults.TrackFilter = JsonTrackFilter.ToJson(TrackFilter).ToString(Newtonsoft.Json.Formatting.None);
 		
 			RecentFilesSave(defaults);
 

@@ -77,6 +77,8 @@ namespace Vitesse.Options
 					{
 						Language l = Language.GetInstance();
 						l.FromJson(o);
+						// Written to the settings, which setting the current language saves.
+						l.SaveTranslations();
 						// The current language is set only after FromJson, so it refers to the
 						// language data just loaded.
 						l.Current =JsonParser.GetString(o, KeyJson_current);

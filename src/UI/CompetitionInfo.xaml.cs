@@ -1,6 +1,4 @@
-using System;
 using System.Windows.Controls;
-using Vitesse.Competition;
 using Vitesse.UI.VModels;
 
 namespace Vitesse.UI
@@ -12,7 +10,6 @@ namespace Vitesse.UI
         //--------------------------------------------------------------------------
         {
             InitializeComponent();
-            SourceList.ItemsSource = Enum.GetValues(typeof(SeedTimesConfig.TimeSource));
         }
 
         //--------------------------------------------------------------------------

@@ -8,7 +8,7 @@ namespace Vitesse.UI
     /// <summary>
     /// Joins a SearchBox to a grid: as the search text changes, the first record whose search
     /// field (the box's SearchField, else "Name") starts with the text, ignoring case, becomes
-    /// the active record and is brought into view.
+    /// the active and only selected record and is brought into view.
     /// </summary>
     class XamDataGridSearch
     {
@@ -54,7 +54,9 @@ namespace Vitesse.UI
                 object value = PathValue(dataRecord.DataItem, path);
                 if (value != null && value.ToString().StartsWith(text, StringComparison.CurrentCultureIgnoreCase))
                 {
+                    grid.ExecuteCommand(DataPresenterCommands.ClearAllSelected);
                     grid.ActiveRecord = dataRecord;
+                    dataRecord.IsSelected = true;
                     grid.BringRecordIntoView(dataRecord);
                     return;
                 }

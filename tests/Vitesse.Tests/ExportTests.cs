@@ -24,7 +24,7 @@ namespace Vitesse.Tests
             Assert.Equal(";Winter Cup", lines[0]);
             Assert.Equal(";" + new Reports.CompetitionInfo(competition).Date, lines[2]);
             Assert.Equal(new[] { "1,Jansen,Anna,Thialf", "2,Ostergaard,Ase,NOR", "3,Smith,Kate,USA" }, lines.Skip(3).Take(3));
-            Assert.Contains(lines, l => l.EndsWith(",Muller,Jurgen,GER"));
+            Assert.Contains(lines, l => l.EndsWith(",Muller,Jurgen,ESV Zurich"));
             Assert.Equal(3 + ReportFixture.Skaters.Length, lines.Length);
         }
 

@@ -43,7 +43,7 @@ namespace Vitesse.Tests
             ("Østergaard", "Åse", "NOR", false, ""),
             ("Smith", "Kate", "USA", false, ""),
             ("de Vries", "Jan", "NED", true, "Thialf"),
-            ("Müller", "Jürgen", "GER", true, ""),
+            ("Müller", "Jürgen", "GER", true, "ESV Zürich"),
             ("Novak", "Petr", "CZE", true, ""),
             ("Kowalski", "Adam", "POL", true, ""),
         };

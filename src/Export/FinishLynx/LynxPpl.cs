@@ -72,7 +72,7 @@ namespace Vitesse.Export.FinishLynx
             foreach (var participant in sortedParticipants)
             {
                 string name = UnicodeToAsciiMap.ToAscii(participant.Info.FamilyName + "," + participant.Info.GivenName);
-                writer.WriteLine(participant.RaceNumber.ToString() + "," + name + "," + participant.Info.Org);
+                writer.WriteLine(participant.RaceNumber.ToString() + "," + name + "," + UnicodeToAsciiMap.ToAscii(participant.Info.Org));
             }
         }
     }
