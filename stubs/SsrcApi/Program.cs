@@ -14,7 +14,6 @@ namespace SsrcApiStandIn
 			using (StandInServer server = args.Length > 1 ? new StandInServer(args[1]) : new StandInServer())
 			{
 				server.Start(port);
-				Console.WriteLine(server.BaseUrl);
 				Console.WriteLine("SSRC API stand-in serving " + server.BaseUrl + "json/...; Ctrl+C to stop.");
 				ManualResetEventSlim stop = new ManualResetEventSlim();
 				Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };

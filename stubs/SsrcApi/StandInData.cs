@@ -26,7 +26,7 @@ namespace SsrcApiStandIn
 	{
 		public uint Id; public string Country; public bool Male; public string Family = ""; public string Given = "";
 		public string Suffix = ""; public string FamilyNative = ""; public string GivenNative = "";
-		public string Dob; public string Club = ""; public string Updated;
+		public string Dob; public string Updated;
 	}
 
 	public class ResultData

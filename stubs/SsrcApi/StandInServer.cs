@@ -25,13 +25,9 @@ namespace SsrcApiStandIn
 		private HttpListener listener;
 		private Thread thread;
 
-		public StandInData Data { get { return data; } }
 		public int Port { get; private set; }
 		/// "http://127.0.0.1:PORT/"; the client calls BaseUrl + "json/" + call.
 		public string BaseUrl { get { return "http://127.0.0.1:" + Port + "/"; } }
-		/// Number of requests answered so far (any status).
-		public int RequestCount { get { return requestCount; } }
-		private int requestCount;
 
 		public StandInServer() : this(StandInData.Load()) { }
 		public StandInServer(string dataFile) : this(StandInData.Load(dataFile)) { }
@@ -106,7 +102,6 @@ namespace SsrcApiStandIn
 				status = 400;
 				body = Error("bad request: " + e.Message);
 			}
-			Interlocked.Increment(ref requestCount);
 			try
 			{
 				byte[] bytes = Encoding.UTF8.GetBytes(body.ToString(Formatting.None));
@@ -137,7 +132,7 @@ namespace SsrcApiStandIn
 			string call = path.Substring(5);
 			switch (call)
 			{
-				case "status.php": return new JObject(new JProperty("status", "ok"), new JProperty("standin", true));
+				case "status.php": return new JObject(new JProperty("status", "ok"));
 				case "app_versions.php":
 					return new JObject(new JProperty("vitesse", JObject.FromObject(new
 					{ major = data.AppVersion.Major, minor = data.AppVersion.Minor, build = data.AppVersion.Build, notes = data.AppVersion.Notes })));
@@ -150,13 +145,6 @@ namespace SsrcApiStandIn
 				case "skater_list.php":
 					return List(query, "skaters", data.Skaters, s => s.Id, s => s.Updated, SkaterJson);
 				case "skaters_omitted.php": return new JObject(new JProperty("omitted", new JArray(data.Omitted)));
-				case "world_records.php": return Records(null, r => true);
-				case "country_records.php":
-					string country = Param(query, "country") ?? "";
-					return Records(new JProperty("country", country), r => SkaterById(r.Skater).Country.Equals(country, StringComparison.OrdinalIgnoreCase));
-				case "track_records.php":
-					ushort track = ushort.Parse(Param(query, "track"), CultureInfo.InvariantCulture);
-					return Records(new JProperty("track", track), r => r.Track == track);
 			}
 			if (call != "personal_records.php" && call != "season_bests.php" && call != "seed_times.php")
 			{ status = 404; return Error("unknown call: " + call); }
@@ -252,30 +240,6 @@ namespace SsrcApiStandIn
 			JObject o = new JObject(new JProperty("distance", r.Distance), new JProperty("time", r.Time),
 				new JProperty("date", r.Day.ToString(DateFormat, CultureInfo.InvariantCulture)), new JProperty("location", r.Location));
 			if (!string.IsNullOrEmpty(r.Name)) { o.Add("name", r.Name); }
-			return o;
-		}
-
-		/// Senior records ("sr") per gender and distance over the selected results.
-		private JObject Records(JProperty head, Func<ResultData, bool> where)
-		{
-			JArray records = new JArray();
-			foreach (bool male in new[] { true, false })
-			{
-				IEnumerable<ResultData> rs = data.Results.Where(r => SkaterById(r.Skater)?.Male == male && where(r));
-				foreach (JObject best in Bests(rs).Cast<JObject>())
-				{
-					ResultData r = rs.Where(x => x.Distance == (ushort)best["distance"]).OrderBy(x => x.Hundredths).ThenBy(x => x.Day).First();
-					SkaterData s = SkaterById(r.Skater);
-					best.Remove("name");
-					best.AddFirst(new JProperty("age", "sr"));
-					best.AddFirst(new JProperty("gender", male ? "m" : "f"));
-					best.Add("skater", new JObject(new JProperty("familyname", s.Family), new JProperty("givenname", s.Given), new JProperty("country", s.Country)));
-					records.Add(best);
-				}
-			}
-			JObject o = new JObject();
-			if (head != null) { o.Add(head); }
-			o.Add("records", records);
 			return o;
 		}
 	}

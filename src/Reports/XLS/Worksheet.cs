@@ -9,8 +9,8 @@ using Vitesse.Lib;
 namespace Vitesse.Reports.XLS
 {
     /// <summary>
-    /// The writers of any cell value and the keyed style writer; the rest of the class is in
-    /// Worksheet.2.cs.
+    /// The writers of any cell value, the keyed style writer and WriteSH; the rest of the class is
+    /// in Worksheet.2.cs.
     /// </summary>
     internal abstract partial class Worksheet
     {
@@ -37,6 +37,12 @@ namespace Vitesse.Reports.XLS
             // Unlike WriteCell, this passes the position on unchecked, so a hidden column gives
             // column 0, which EPPlus rejects.
             StyleCell(row, Columns[key].Position, style);
+        }
+
+        protected void WriteSH(int row, int col, float fontSize, string str)
+        {
+            WriteCell(row, col, str);
+            StyleCell(row, col, new CellStyle(size: fontSize));
         }
     }
 }
