@@ -1,5 +1,5 @@
 // Compile-level stand-in for the Infragistics WPF controls (a commercial library that no package
-// registry serves). It does no grid rendering; it only keeps the project's code compiling and joined.
+// registry serves): the XAML namespaces the program's markup uses. It renders nothing.
 
 using System.Windows.Markup;
 

@@ -1,19 +1,18 @@
-// Compile-level stand-in for the Infragistics WPF controls (a commercial library that no package
-// registry serves). It does no grid rendering; it only keeps the project's code compiling and joined.
+// Compile-level stand-in for the Infragistics WPF editors (XamNumericEditor, XamComboEditor).
+// Infragistics is a commercial library that no package registry serves; this keeps the program's
+// code and XAML joined and renders nothing.
 
 using System.Collections;
-using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 
 namespace Infragistics.Windows.Editors
 {
-    /// <summary>Base of the editors: holds a value, which XAML bindings update two-way by default.</summary>
+    /// <summary>Base of the editors. Value is a DependencyProperty, as XAML binds it.</summary>
     public abstract class ValueEditor : Control
     {
         public static readonly DependencyProperty ValueProperty = DependencyProperty.Register(
-            "Value", typeof(object), typeof(ValueEditor),
-            new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+            "Value", typeof(object), typeof(ValueEditor));
 
         public object Value
         {
@@ -21,12 +20,7 @@ namespace Infragistics.Windows.Editors
             set { SetValue(ValueProperty, value); }
         }
 
-        /// <summary>The value as text (empty for null); setting it sets Value to the string.</summary>
-        public string Text
-        {
-            get { return Value == null ? string.Empty : System.Convert.ToString(Value, CultureInfo.CurrentCulture); }
-            set { Value = value; }
-        }
+        public string Text { get; set; }
     }
 
     public class XamNumericEditor : ValueEditor
@@ -35,9 +29,9 @@ namespace Infragistics.Windows.Editors
 
     public class XamComboEditor : ValueEditor
     {
+        /// <summary>A DependencyProperty, as XAML binds it and sets it from a style.</summary>
         public static readonly DependencyProperty ItemsProviderProperty = DependencyProperty.Register(
-            "ItemsProvider", typeof(ComboBoxItemsProvider), typeof(XamComboEditor),
-            new FrameworkPropertyMetadata(null));
+            "ItemsProvider", typeof(ComboBoxItemsProvider), typeof(XamComboEditor));
 
         public ComboBoxItemsProvider ItemsProvider
         {
@@ -46,11 +40,8 @@ namespace Infragistics.Windows.Editors
         }
     }
 
-    /// <summary>The list a XamComboEditor offers: items, the property shown, and the property used as Value.</summary>
     public class ComboBoxItemsProvider
     {
-        public ComboBoxItemsProvider() { }
-
         public string DisplayMemberPath { get; set; }
 
         public string ValuePath { get; set; }
