@@ -309,9 +309,8 @@ namespace Vitesse
 
         /// <summary>
         /// Runs the country and track refreshes concurrently, the skater refresh once the countries
-        /// are in, and raises SsrcUpdateCompleted once all have
-        /// finished, even if some failed. A connect that arrives while a refresh is running is
-        /// ignored, not queued. The flag is only safe to check and set without a lock because the
+        /// are in, and raises SsrcUpdateCompleted once all have finished, even if some failed. A
+        /// connect that arrives while a refresh is running is ignored, not queued. The flag is only safe to check and set without a lock because the
         /// continuations are assumed to resume on the same dispatcher thread.
         /// </summary>
         private async void SsrcUpdate()
