@@ -148,12 +148,16 @@ namespace Vitesse
             {
                 try
                 {
-                    // FileMode.Create overwrites an existing file from the start.
-                    using (System.IO.FileStream file = new System.IO.FileStream(competition.FileName.FullName, System.IO.FileMode.Create))
+                    // The competition is written to a temporary file first, which then replaces
+                    // the existing file.
+                    string tempName = competition.FileName.FullName + ".tmp";
+                    using (System.IO.FileStream file = new System.IO.FileStream(tempName, System.IO.FileMode.Create))
                     {
                         CompetitionWriter writer = new CompetitionWriter(file);
                         writer.Write(competition);
                     }
+                    if (System.IO.File.Exists(competition.FileName.FullName)) { System.IO.File.Replace(tempName, competition.FileName.FullName, null); }
+                    else { System.IO.File.Move(tempName, competition.FileName.FullName); }
 
                     // Save track and other settings to preferences where they'll be used
                     // in the next new competition.
@@ -305,7 +309,7 @@ namespace Vitesse
         {
             try
             {
-                using (System.IO.FileStream file = new System.IO.FileStream(filepath, System.IO.FileMode.Open))
+                using (System.IO.FileStream file = new System.IO.FileStream(filepath, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite))
                 {
                     CompetitionReader reader = new CompetitionReader(file);
                     // If Read throws, Competition keeps its previous value, which is null after
