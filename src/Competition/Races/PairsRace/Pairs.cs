@@ -149,6 +149,7 @@ namespace Vitesse.Competition.Races.PairsRace
                 last--;
                 if (pairs[first].Quad == Pair.QuadFlag.None)
                 {
+                    last = first + n - 1;
                     for (int indx = first; indx < last; indx += 2)
                     {
                         pairs[indx].Quad = Pair.QuadFlag.QuadPair1;
@@ -199,7 +200,13 @@ namespace Vitesse.Competition.Races.PairsRace
             // Reverses order by giving numbers from Count down to 1 and then sorting on them.
             int i = pairs.Count;
             foreach (var pair in pairs)
+            {
                 pair.Number = i--;
+                if (pair.Quad == Pair.QuadFlag.QuadPair1)
+                    pair.Quad = Pair.QuadFlag.QuadPair2;
+                else if (pair.Quad == Pair.QuadFlag.QuadPair2)
+                    pair.Quad = Pair.QuadFlag.QuadPair1;
+            }
             pairs.Sort((Pair p1, Pair p2) => p1.Number.CompareTo(p2.Number));
             OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
         }
