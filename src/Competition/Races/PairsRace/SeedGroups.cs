@@ -358,7 +358,7 @@ namespace Vitesse.Competition.Races.PairsRace
 
 			// First give every group the same whole number of pairs.
 			int div = pairSize * groupCount;
-			int pCount = skaterCount / div;
+			int pCount = div > 0 ? skaterCount / div : 0;
 
 			if (pCount > 0)
 			{
