@@ -71,6 +71,7 @@ namespace Vitesse.Competition.Races
                         // Results belong to the skater, so a racer whose skater leaves starts over
                         // with no time and no flag.
                         ClearResults();
+                        SetField<Flags>(ref flag, Flags.None, "Flag");
                     }
                     skater = value;
                     if (skater != null)
