@@ -45,6 +45,7 @@ namespace Vitesse.Competition.Races.TeamRaces
                         // Results belong to the team, so a lane that loses its team starts over
                         // with no time and no flag.
                         ClearResults();
+                        SetField<Racer.Flags>(ref flag, Racer.Flags.None, "Flag");
                     }
                     team = value;
                     if (team != null)
