@@ -140,7 +140,10 @@ namespace Vitesse.Competition.Races.TeamRaces
         public void Clear()
         {
             foreach (var team in teams.Values)
+            {
                 team.Skaters.Clear();
+                team.Racer = null;
+            }
 
             teams.Clear();
             OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
