@@ -229,6 +229,10 @@ namespace Vitesse.Competition.Skaters
         /// </summary>
         private void ColumnTypesCheck(ColumnInfo col)
         {
+            foreach (ColumnType t in specialCols.Keys.ToList())
+            {
+                if (t != col.ColType && specialCols[t] == col) specialCols[t] = null;
+            }
             if (col.ColType != ColumnType.Ignore && specialCols[col.ColType] != col)
             {
                 if (specialCols[col.ColType] != null)
