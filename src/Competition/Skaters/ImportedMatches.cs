@@ -290,7 +290,7 @@ namespace Vitesse.Competition.Skaters
                     continue;
                 }
 
-                List<string> columns = PasteHelper.ColumnsSplit(line, Format.Separator);
+                List<string> columns = PasteHelper.ColumnsSplit(row.TrimStart(' ').TrimEnd(), Format.Separator);
                 // Rows whose first column is blank are skipped, even when the name lies in another
                 // column.
                 if (string.IsNullOrWhiteSpace(columns[0]))
