@@ -52,10 +52,11 @@ namespace Vitesse.Data
                     queue = ApiQueue.DefaultQueue;
                 }
 
-                // When the queue refuses the request, the callback gets an error but ssrcRequest
-                // stays set, so later updates are ignored.
+                // When the queue refuses the request, the callback gets an error and ssrcRequest
+                // is cleared, so a later update can run.
                 if (queue.Add(ssrcRequest) == false)
                 {
+                    ssrcRequest = null;
                     OnCompleted(new ApiError(ApiError.ErrorType.General, "API queue add failed"));
                 }
             }
