@@ -112,13 +112,21 @@ namespace Vitesse.Data
 			if ( !done )
 			{
 				ssrcRequest = SsrcUpdateRequestAlloc();
-				// If the add fails the completion is reported, but the request stays referenced,
-				// so later SsrcUpdate calls are ignored.
+				// If the add fails the state is reset and the completion is reported.
 				if ( !queue.Add( ssrcRequest ) )
 				{
+					ssrcRequest = null;
+					dispatcher = null;
+					ReqInfo = null;
+					SegOffset = 0;
+					queue = null;
 					OnCompleted( new ApiError( ApiError.ErrorType.General, "API queue add failed" ) );
+					completedCallback = null;
 				}
-				queue.Start();
+				else
+				{
+					queue.Start();
+				}
 			}
 			else
 			{
