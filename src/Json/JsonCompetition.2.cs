@@ -69,6 +69,10 @@ namespace Vitesse.Json
       string sourceFlag = JsonParser.GetString( seeding, keyJson_source, "seed times source", null ).ToLower();
       if (sourceFlag.Equals( valJson_sourceDateRange ))
         competition.SeedTimesConfig.Source = Competition.SeedTimesConfig.TimeSource.DateRange;
+      else if (sourceFlag.Equals( valJson_sourcePB ))
+        competition.SeedTimesConfig.Source = Competition.SeedTimesConfig.TimeSource.PB;
+      else if (sourceFlag.Equals( valJson_sourceSB ))
+        competition.SeedTimesConfig.Source = Competition.SeedTimesConfig.TimeSource.SB;
       else
         throw new JsonParser.ParseError( "seeding source not valid" );
 
