@@ -110,6 +110,8 @@ namespace Vitesse
 		{
 			// Clearing first keeps a full refresh from queueing duplicates of requests that are
 			// still pending.
+			if (!Queue.IsEmpty)
+				seedTimes = prs = sbs = true;
 			Clear();
 
 			if (Connection.IsConnected)
