@@ -34,9 +34,8 @@ namespace Vitesse.Reports.XLS
 
         protected void StyleCell(int row, string key, CellStyle style)
         {
-            // Unlike WriteCell, this passes the position on unchecked, so a hidden column gives
-            // column 0, which EPPlus rejects.
-            StyleCell(row, Columns[key].Position, style);
+            // Like WriteCell, a hidden column (position 0) is skipped without error.
+            StyleCell(row, Columns[key], style);
         }
 
         protected void WriteSH(int row, int col, float fontSize, string str)
