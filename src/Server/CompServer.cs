@@ -186,7 +186,7 @@ namespace Vitesse.Server
             {
                 // Unhooks from the old competition and its track before switching, so the old
                 // objects no longer push messages.
-                if (competition != null)
+                if (competition != null && !Equals(competition, value))
                 {
                     competition.PropertyChanged -= Competition_PropertyChanged;
                     Track = null;
