@@ -45,10 +45,8 @@ namespace Vitesse.SsrcApiAsync
                 foreach (KeyValuePair<string,string> param in Parameters)
                 {
                     if (!string.IsNullOrEmpty(urlParams)) { urlParams += "&"; }
-                    // Values are HTML-encoded, not URL-encoded; the quote entity is then turned
-                    // back into a quote so quoted dates reach the service as quotes.
-                    urlParams += param.Key + "=" + HttpUtility.HtmlEncode(param.Value);
-                    urlParams = urlParams.Replace("&quot;", "\"");
+                    // Values are URL-encoded, so quoted dates reach the service as quotes.
+                    urlParams += param.Key + "=" + HttpUtility.UrlEncode(param.Value);
                 }
                 URL += "?" + urlParams;
             }
