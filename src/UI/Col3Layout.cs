@@ -137,7 +137,7 @@ namespace Vitesse.UI
             if (width > gridWidth)
             {
                 double W = width - gridWidth;
-                Col3.Width = new GridLength(Col3.ActualWidth - W);
+                Col2.Width = new GridLength(Col2.ActualWidth - W);
             }
         }
 
