@@ -29,8 +29,8 @@ namespace Vitesse.UI.Controllers.BackingData {
         if (country != null) {
           //As long as it is a valid country add it, don't limit to native name countries
           if (!countries.ContainsKey(code)) countries.Add(code, new CountryNativeEntry(country));
-          //We change the flag after we create the entry, so it picks up the change
-          country.UseNative = true;
+          //We change the flag on the entry, so UpdateCountries pushes it to the country
+          countries[code].UseNative = true;
           update = true;
         }
       }
