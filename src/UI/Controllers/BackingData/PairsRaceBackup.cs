@@ -151,14 +151,14 @@ namespace Vitesse.UI.Controllers.BackingData {
         // left with no skater.
         Pair pair = Original.Pairs.Add(null, null);
         pair.Quad = pairBackup.Quad;
-        if (pairBackup.InnerRacer.Skater != 0) {
-          // Unlike seed groups, pair racers are not checked against the missing list, so a skater
-          // removed from the competition would fail this lookup.
+        if (pairBackup.InnerRacer.Skater != 0 && !missingParticipant.Contains(pairBackup.InnerRacer.Skater)) {
+          // As with seed groups, pair racers are checked against the missing list, so a skater
+          // removed from the competition is skipped instead of looked up.
           pair.InnerRacer.Skater = Original.Participants[pairBackup.InnerRacer.Skater];
           pair.InnerRacer.Time.TimeInt = pairBackup.InnerRacer.Time.TimeInt;
           pair.InnerRacer.Flag = pairBackup.InnerRacer.Flag;
         }
-        if (pairBackup.OuterRacer.Skater != 0) {
+        if (pairBackup.OuterRacer.Skater != 0 && !missingParticipant.Contains(pairBackup.OuterRacer.Skater)) {
           pair.OuterRacer.Skater = Original.Participants[pairBackup.OuterRacer.Skater];
           pair.OuterRacer.Time.TimeInt = pairBackup.OuterRacer.Time.TimeInt;
           pair.OuterRacer.Flag = pairBackup.OuterRacer.Flag;
