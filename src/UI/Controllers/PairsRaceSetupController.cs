@@ -169,6 +169,7 @@ namespace Vitesse.UI.Controllers
                 MessageBoxResult response = MessageBox.Show((Window)Control, "Save changes to " + Race.Name + "?", "Save Changes", MessageBoxButton.YesNoCancel, MessageBoxImage.Question, MessageBoxResult.Cancel);
                 if (response == MessageBoxResult.Yes)
                 {
+                    RevisedUpdate();
                     updateServer = true;
                     result = true;
                 }
@@ -228,10 +229,10 @@ namespace Vitesse.UI.Controllers
 
         private void Cancel_Executed(object p)
         {
-            // Restore first, then accept, so the backup is dropped and closing does not prompt
+            // Restore first, then drop the backup, so closing does not prompt
             // again.
             ChangesRollback();
-            ChangesAccept();
+            backup = null;
             Control.Close();
         }
 
