@@ -223,13 +223,14 @@ namespace Vitesse.UI.Controllers
 
             if (answer == MessageBoxResult.Yes)
             {
-                // Every selected id is reported to the server, including races skipped by
-                // Delete(Race) because their window is open.
+                // Only ids of races actually removed are reported to the server; races skipped by
+                // Delete(Race) because their window is open are not.
                 List<ushort> ids = new List<ushort>();
 
                 foreach (Race r in races)
                 {
-                    ids.Add(r.Id);
+                    if (!RaceSetupWindows.GetInstance().Contains(r))
+                        ids.Add(r.Id);
                     Delete(r);
                 }
 
