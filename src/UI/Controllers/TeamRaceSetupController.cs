@@ -42,8 +42,9 @@ namespace Vitesse.UI.Controllers
             Race = race;
             // Set through the properties, so each one also writes Race.Distance back, and a change
             // of EventType resets Laps to its default.
-            EventType = race.Distance.Category;
-            Laps = race.Distance.Distance;
+            RaceDistance distance = race.Distance;
+            EventType = distance.Category;
+            Laps = distance.Distance;
 
             IsNew = isNew;
 
@@ -194,8 +195,11 @@ namespace Vitesse.UI.Controllers
 
         private void ChangesRollback()
         {
-            // A null backup would throw here, so this is only safe for races opened with one.
-            backup.Restore();
+            // New races have no backup, so there is nothing to roll back.
+            if (backup != null)
+            {
+                backup.Restore();
+            }
         }
 
         private bool QueryAndSave()
