@@ -587,6 +587,7 @@ namespace Vitesse.UI.Controllers
                     case MessageBoxResult.Yes:
                         // The backup is kept, so the changes remain in the race and go to the
                         // server in Window_Closing.
+                        RevisedUpdate();
                         updateServer = true;
                         contine = true;
                         break;
@@ -646,7 +647,7 @@ namespace Vitesse.UI.Controllers
         {
             ChangesRollback();
             // Clears the backup after restoring so the Close below does not prompt.
-            ChangesAccept();
+            backup = null;
             Control.Close();
         }
 
