@@ -429,7 +429,11 @@ namespace Vitesse.UI {
                 // The column of the first selected cell wins. Deselecting cells raises this
                 // handler again, but by then every remaining cell is in that column.
                 int i = this.Grid.SelectedItems.Cells[0].Field.Index;
-                foreach (var cell in this.Grid.SelectedItems.Cells) {
+                var cells = new Cell[this.Grid.SelectedItems.Cells.Count];
+                for (int k = 0; k < cells.Length; k++) {
+                    cells[k] = this.Grid.SelectedItems.Cells[k];
+                }
+                foreach (var cell in cells) {
                     if (cell.Field.Index != i) {
                         cell.IsSelected = false;
                     }
