@@ -491,7 +491,7 @@ namespace Vitesse.UI
 			if (Grid.SelectedItems.Cells.Count > 0)
 			{
 				int fieldIndex = Grid.SelectedItems.Cells[0].Field.Index;
-				foreach (Cell cell in Grid.SelectedItems.Cells)
+				foreach (Cell cell in Grid.SelectedItems.Cells.ToList())
 				{
 					if (cell.Field.Index != fieldIndex)
 					{
