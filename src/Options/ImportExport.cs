@@ -65,7 +65,7 @@ namespace Vitesse.Options
 			bool? result = d.ShowDialog(owner);
 			if (result == true)
 			{
-				using (FileStream stream = new FileStream(d.FileName, FileMode.Open))
+				using (FileStream stream = new FileStream(d.FileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
 				using (StreamReader sr = new StreamReader(stream))
 				using (JsonReader r = new JsonTextReader(sr))
 				{
