@@ -68,6 +68,7 @@ namespace Vitesse.Data
 				// to start it.
 				if ( !this.queue.Add( ssrcRequest ) )
 				{
+					ssrcRequest = null;
 					OnCompleted( new ApiError( ApiError.ErrorType.General, "API queue add failed" ) );
 				}
 			}
