@@ -109,7 +109,7 @@ namespace Vitesse.UI.Controllers.BackingData {
         // Every backed-up position is re-added, even empty ones, and ClearEmpty below removes
         // those left without a skater.
         StartPosition position = Original.StartPositions.Add(null, 0);
-        if (positionBackup.Racer.Skater != 0) {
+        if (positionBackup.Racer.Skater != 0 && !missingParticipant.Contains(positionBackup.Racer.Skater)) {
           // Looks the skater up by id in the freshly restored participants; time and flag are
           // restored only for filled positions.
           position.Racer.Skater = Original.Participants[positionBackup.Racer.Skater];
