@@ -215,6 +215,7 @@ namespace Vitesse.UI.Controllers
                 {
                     // Yes keeps the edits and marks the race for a server update; No rolls back;
                     // Cancel returns false, which keeps the window open.
+                    RevisedUpdate();
                     updateServer = true;
                     ret = true;
                 }
@@ -278,10 +279,10 @@ namespace Vitesse.UI.Controllers
 
         private void Cancel_Executed(object p)
         {
-            // The changes are accepted right after a rollback so that the backup is cleared and
-            // the closing prompt does not appear.
+            // The backup is dropped right after a rollback so that the closing prompt does not
+            // appear.
             ChangesRollback();
-            ChangesAccept();
+            backup = null;
             Control.Close();
         }
 
