@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Infragistics.Windows.DataPresenter;
@@ -566,7 +567,7 @@ namespace Vitesse.UI {
                 int firstFieldIndex = Grid.SelectedItems.Cells[0].Field.Index;
 
                 // Neighter 'Race order' nor 'Index' can't be selected simultaneously as 'Right'/'Left' racer
-                foreach (Cell cell in Grid.SelectedItems.Cells) {
+                foreach (Cell cell in Grid.SelectedItems.Cells.ToList()) {
                     if (cell.Field.Index != firstFieldIndex)
                         cell.IsSelected = false;
                 }
