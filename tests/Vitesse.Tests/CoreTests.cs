@@ -118,6 +118,10 @@ namespace Vitesse.Tests
                 + string.Join("|", t.Teams.Select(x => x.DisplayName + ":" + string.Join(",", x.Skaters.Select(k => k.Skater?.Participant.Id)))) + " / "
                 + string.Join("|", t.Pairs.Select(p => $"{p.Number} {p.FinishingRacer.Team?.Number} {p.CrossingRacer.Team?.Number} {p.CrossingRacer.Time}"));
             Assert.Equal(Tr(tr), Tr(r.Races.OfType<TeamRace>().Single()));
+
+            // Seed times taken from the personal bests read back as such.
+            c.SeedTimesConfig.Source = SeedTimesConfig.TimeSource.PB;
+            Assert.Equal(SeedTimesConfig.TimeSource.PB, JsonCompetition.FromJson(JsonCompetition.ToJson(c)).SeedTimesConfig.Source);
         }
 
         [Fact]
@@ -157,6 +161,10 @@ namespace Vitesse.Tests
 
             import.Paste("# entries\r\n5;de Vries Anna;NED;LSA;Thialf\r\n6;Smith Beth;USA;L;\n\n7;Nobody Here;NED;LSA;\n105;Jansen Piet;NED;MSA;\n");
             Assert.Equal((4, 3), (import.Count, import.MatchedCount));
+            // A tab-separated row whose first column is blank is skipped.
+            format.Separator = '\t';
+            import.Paste("\tBrown Tom\tCAN\tMSA\t\n");
+            Assert.Equal(4, import.Count);
             import.DoImport();
 
             Assert.Equal("Nobody Here", import.Single().Name);
@@ -174,6 +182,11 @@ namespace Vitesse.Tests
             var c = NewCompetition();
             var race = new PairsRace(c, RaceDistance.Metric500, Race.RaceType.Ladies);
             c.Races.Add(race);
+            // Groups by count of a race with no skaters yet: none.
+            race.SeedGroups.AutoConfig.Method = SeedGroupsAutoConfig.AutoMethod.Count;
+            race.SeedGroups.AutoCreate();
+            Assert.Empty(race.SeedGroups);
+            race.SeedGroups.AutoConfig.Method = SeedGroupsAutoConfig.AutoMethod.Size;
             string[] seeds = { "41,00", "39,50", "40,20", "42,10", "38,90", "40,80", null };
             for (uint i = 0; i < seeds.Length; i++)
                 race.Participants.Add(Enter(c, 1001 + i, 0, seeds[i]));
@@ -204,12 +217,26 @@ namespace Vitesse.Tests
             race.Pairs.Remove(4);
             Assert.Equal("1None:1007|2None:|3None:1001,1004|4None:1002,1005", Draw());
             Assert.Null(race.Participants[1003].Racer);
+            // A flag belongs to the skater: a new skater in the lane starts without it.
+            var racer = race.Pairs[4].InnerRacer;
+            var skater = racer.Skater;
+            racer.Flag = Racer.Flags.DQ;
+            racer.Skater = race.Participants[1003];
+            Assert.Equal(Racer.Flags.None, racer.Flag);
+            racer.Skater = skater;
             race.Pairs.Invert();
             Assert.Equal("1None:1002,1005|2None:1001,1004|3None:|4None:1007", Draw());
 
             // A skater who leaves the competition leaves the race, its seed group and its pair.
             c.Participants.Remove(c.Participants[1001]);
             Assert.Equal(("1007,1004|1006,1003,1002,1005", "1None:1002,1005|2None:1004|3None:|4None:1007"), (Groups(), Draw()));
+
+            // An inverted quad keeps its first half first.
+            race.Pairs.ToggleQuads(1, 2);
+            race.Pairs.Invert();
+            Assert.Equal("1None:1007|2None:|3QuadPair1:1004|4QuadPair2:1002,1005", Draw());
+            race.Pairs.Remove(3);
+            Assert.Equal("1None:1007|2None:|3None:1002,1005", Draw());
         }
 
         [Fact]
@@ -270,6 +297,12 @@ namespace Vitesse.Tests
             Assert.Null(race.Pairs[1].CrossingRacer.Team);
             Assert.Equal(new uint[] { 1, 2, 3 }, race.Pairs.SelectMany(p => new[] { p.FinishingRacer.Team, p.CrossingRacer.Team })
                 .Where(t => t != null).Select(t => t.Number).OrderBy(n => n));
+
+            // A flag belongs to the team: a lane given another team starts without it.
+            var lane = race.Pairs[2].FinishingRacer;
+            lane.Flag = Racer.Flags.DQ;
+            lane.Team = race.Pairs[1].FinishingRacer.Team;
+            Assert.Equal(Racer.Flags.None, lane.Flag);
         }
 
         [Fact]
@@ -347,6 +380,10 @@ namespace Vitesse.Tests
             Assert.Equal((3, 4), (format.ColumnIndex(ImportFormat.ColumnType.IOC), format.ColumnIndex(ImportFormat.ColumnType.Name)));
 
             format.ColumnRemove(name);
+            Assert.Equal("No name column", format.HasErrors());
+            // A column set back to Ignore no longer counts as the name.
+            format.ColumnAdd(name);
+            name.ColType = ImportFormat.ColumnType.Ignore;
             Assert.Equal("No name column", format.HasErrors());
         }
     }
