@@ -9,7 +9,7 @@ using Vitesse.UI.Controllers;
 namespace Vitesse.UI
 {
     /// <summary>
-    /// Interaction logic for TrackFilterEditor (Trackseteditor.xaml)
+    /// Interaction logic for TrackFilterEditor.xaml
     /// </summary>
     public partial class TrackFilterEditor : UserControl
     {
