@@ -225,9 +225,9 @@ namespace Vitesse.Competition.Skaters
             PRs.Merge(prsSsrc);
         }
 
-        public void SsrcSBsUpdate(SkaterBests prsSsrc)
+        public void SsrcSBsUpdate(SkaterBests sbsSsrc)
         {
-            SBs.Merge(prsSsrc);
+            SBs.Merge(sbsSsrc);
         }
 
         private void Competition_PropertyChanged(object sender, PropertyChangedEventArgs e)
