@@ -51,11 +51,11 @@ namespace Vitesse.Competition.Races.TeamRaces
             }
         }
 
-        public TeamPair Add(Team finishingTeam = null, Team startingTeam = null)
+        public TeamPair Add(Team finishingTeam = null, Team crossingTeam = null)
         {
             var newTeamPair = new TeamPair(Race, pairs.Count + 1);
             newTeamPair.FinishingRacer.Team = finishingTeam;
-            newTeamPair.CrossingRacer.Team = startingTeam;
+            newTeamPair.CrossingRacer.Team = crossingTeam;
             pairs.Add(newTeamPair);
             OnCollectionChanged(
                 new NotifyCollectionChangedEventArgs(
