@@ -82,9 +82,7 @@ namespace Vitesse.Competition.Skaters
                     value = ImportFormats.GetInstance().DefaultFormat;
                 // Format is assigned last in the constructor, so when it changes it overrides the
                 // familyNameFirst argument with the format's own order.
-                var value_changed = SetField(ref format, value);
-
-                if (value_changed)
+                if (SetField(ref format, value))
                     FamilyNameFirst = format.FamilyNameFirst;
             }
         }

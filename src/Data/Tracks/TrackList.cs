@@ -75,10 +75,9 @@ namespace Vitesse.Data.Tracks
 				track.Location = location;
 				if ( notify )
 				{
-					var toRemove = track;
 					// Old and new item are the same instance, since the entry is mutated rather
 					// than replaced.
-					OnCollectionChanged( new NotifyCollectionChangedEventArgs( NotifyCollectionChangedAction.Replace, track, toRemove ) );
+					OnCollectionChanged( new NotifyCollectionChangedEventArgs( NotifyCollectionChangedAction.Replace, track, track ) );
 				}
 			}
 			catch ( KeyNotFoundException )
