@@ -35,7 +35,7 @@ namespace Vitesse.Competition
             {
                 // The default window runs from 1 July of the season's start year to 30 June of the
                 // next year. For a season starting in 2023, that is 1 Jul 2023 to 30 Jun 2024.
-                StartDate = new DateTime( (int)(DateFormatter.SeasonStart(competition.StartDate)), 7, 1 );
+                StartDate = new DateTime( DateFormatter.SeasonStart(competition.StartDate), 7, 1 );
             }
             else
             {

@@ -48,7 +48,7 @@ namespace Vitesse.Data
                 else
                 {
                     // neither is defined - sort by distance
-                    return (int)(a.Distance - b.Distance);
+                    return a.Distance - b.Distance;
                 }
             }
             else

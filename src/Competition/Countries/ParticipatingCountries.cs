@@ -94,9 +94,7 @@ namespace Vitesse.Competition.Countries
 
         public IEnumerator<ParticipatingCountry> GetEnumerator()
         {
-            // The cast is needed because the values enumerator is a struct type, not the
-            // interface.
-            return (IEnumerator<ParticipatingCountry>)countries.Values.GetEnumerator();
+            return countries.Values.GetEnumerator();
         }
         private IEnumerator GetEnumeratorT()
         {

@@ -155,7 +155,7 @@ namespace Vitesse.Competition.Races.MassStart
 		/// <summary>
 		///  Return heats.
 		/// </summary>
-		public IEnumerable<Heat> Heats { get { return (IEnumerable<Heat>)racers; } }
+		public IEnumerable<Heat> Heats { get { return racers; } }
 
 		/// <summary>
 		/// Clear all heats and racers.
@@ -196,7 +196,7 @@ namespace Vitesse.Competition.Races.MassStart
 
 		System.Collections.IEnumerator GetEnumeratorT()
 		{
-			return (System.Collections.IEnumerator)GetEnumerator();
+			return GetEnumerator();
 		}
 
 		System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()

@@ -468,7 +468,7 @@ namespace Vitesse.Competition.Races.PairsRace
 
 		System.Collections.IEnumerator GetEnumeratorT()
 		{
-			return (System.Collections.IEnumerator)GetEnumerator();
+			return GetEnumerator();
 		}
 
 		System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
