@@ -137,7 +137,7 @@ namespace Vitesse.Competition.Races.PairsRace
 				}
 			}
 
-			skater.GroupNumber = 0;
+			skater.GroupNumber = NoNumber;
 		}
 
 		public event NotifyCollectionChangedEventHandler CollectionChanged;

@@ -118,7 +118,7 @@ namespace Vitesse.Competition.Races.PairsRace
 			Renumber(group.Index, -1);
 			// The event still carries the old index; it is reset to -1 only after notifying.
 			this.OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, group, group.Index));
-			group.Index = -1;
+			group.Index = SeedGroup.NoIndex;
 			group.Skaters.Clear();
 		}
 
@@ -157,7 +157,7 @@ namespace Vitesse.Competition.Races.PairsRace
 			// Removed groups are detached and emptied before leaving the list.
 			for (int i = index; i < index + count; ++i)
 			{
-				this.groups[i].Index = -1;
+				this.groups[i].Index = SeedGroup.NoIndex;
 				this.groups[i].Skaters.Clear();
 			}
 
@@ -176,7 +176,7 @@ namespace Vitesse.Competition.Races.PairsRace
 			foreach (SeedGroup i in this.groups)
 			{
 				i.Skaters.Clear();
-				i.Index = -1;
+				i.Index = SeedGroup.NoIndex;
 			}
 			this.groups.Clear();
 			OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
