@@ -714,7 +714,7 @@ namespace Vitesse.Competition.Skaters
         protected override void ImportSkater(SkaterListEntry skater, string club = "")
         {
             // A race number of 0 is passed for skaters imported without a number.
-            Participant participant = new Participant(Competition.Participants, skater, null, 0);
+            Participant participant = new Participant(Competition.Participants, skater, null, RaceNumberGenerator.Unassigned);
             participant.Info.Club = club;
             Competition.Participants.Add(participant);
         }

@@ -58,7 +58,7 @@ namespace Vitesse.Competition.Skaters
 
                 participants.Add(participant.Id, participant);
 
-                if (requestedRaceNumber != 0 && requestedRaceNumber != participant.RaceNumber)
+                if (requestedRaceNumber != RaceNumberGenerator.Unassigned && requestedRaceNumber != participant.RaceNumber)
                 {
                     DuplicateNumbers.Add(requestedRaceNumber, participant);
                 }
