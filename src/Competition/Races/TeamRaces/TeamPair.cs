@@ -27,8 +27,8 @@ namespace Vitesse.Competition.Races.TeamRaces
             Number = number;
             Flag = flag;
             // Lane numbers passed here match FinishingLane and CrossingLane.
-            FinishingRacer = new TeamRacer(this, 1);
-            CrossingRacer = new TeamRacer(this, 2);
+            FinishingRacer = new TeamRacer(this, FinishingLane);
+            CrossingRacer = new TeamRacer(this, CrossingLane);
         }
 
         public int Number

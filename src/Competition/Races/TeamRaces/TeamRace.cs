@@ -64,7 +64,7 @@ namespace Vitesse.Competition.Races.TeamRaces
             bool draw_bye_next = (Teams.Count % 2) != 0;
 
             int pairNumber = 1;
-            int lane = 1;
+            int lane = TeamPair.FinishingLane;
             int teams_remaining = Teams.Count;
             Team team;
             while (teams_remaining > 0)
@@ -72,7 +72,7 @@ namespace Vitesse.Competition.Races.TeamRaces
                 // Each drawn team gets a racer, so it is not drawn again.
                 team = DrawTeam();
                 teams_remaining--;
-                if (lane == 1)
+                if (lane == TeamPair.FinishingLane)
                 {
                     Pairs[pairNumber].FinishingRacer.Team = team;
                     if (draw_bye_next)
@@ -81,13 +81,13 @@ namespace Vitesse.Competition.Races.TeamRaces
                         draw_bye_next = false;
                     }
                     else
-                        lane = 2;
+                        lane = TeamPair.CrossingLane;
                 }
                 else
                 {
                     Pairs[pairNumber].CrossingRacer.Team = team;
                     pairNumber++;
-                    lane = 1;
+                    lane = TeamPair.FinishingLane;
                 }
             }
         }
