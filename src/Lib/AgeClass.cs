@@ -166,7 +166,7 @@ namespace Vitesse.Lib
             string s = isMale ? strings["M"] : strings["L"];
 
             // Zero means the birth date is unknown, so no class is looked up for it.
-            if (age == 0)
+            if (age == AgeUnknown)
             {
                 return s + "?";
             }
@@ -197,7 +197,7 @@ namespace Vitesse.Lib
         {
             int age = RacingAge(birthDate, seasonStart);
             // A zero age is excluded because it marks an unknown birth date, not a newborn skater.
-            if (age != 0 && age <= JuniorMaxRacingAge)
+            if (age != AgeUnknown && age <= JuniorMaxRacingAge)
             {
                 return true;
             }
