@@ -39,7 +39,7 @@ namespace Vitesse.Data.Skaters
 			foreach(SkaterListEntry s in GetSkaters())
 			{
 				// Id 0 entries are left out of a full rebuild but not out of incremental adds.
-				if (s.Id != 0)
+				if (s.Id != SkaterListEntry.UnknownId)
 				{
 					view.Add(s);
 				}
