@@ -37,14 +37,14 @@ namespace Vitesse.Reports.XLS
 
             if (this.Competition.Participants.Ladies.Count > 0)
             {
-                ParticipantsSummaryWorksheet lambia = new ParticipantsSummaryWorksheet(this.Package, this.CompetitionInfo, this.Generated, language["women"], this.Competition.Participants.Ladies, this.Competition.Races);
-                lambia.Write();
+                ParticipantsSummaryWorksheet ladiesSummary = new ParticipantsSummaryWorksheet(this.Package, this.CompetitionInfo, this.Generated, language["women"], this.Competition.Participants.Ladies, this.Competition.Races);
+                ladiesSummary.Write();
             }
 
             if (this.Competition.Participants.Men.Count > 0)
             {
-                ParticipantsSummaryWorksheet summench = new ParticipantsSummaryWorksheet(this.Package, this.CompetitionInfo, this.Generated, language["men"], this.Competition.Participants.Men, this.Competition.Races);
-                summench.Write();
+                ParticipantsSummaryWorksheet menSummary = new ParticipantsSummaryWorksheet(this.Package, this.CompetitionInfo, this.Generated, language["men"], this.Competition.Participants.Men, this.Competition.Races);
+                menSummary.Write();
             }
 
             // Only races with entrants get a sheet, and they are numbered in sequence, so the
