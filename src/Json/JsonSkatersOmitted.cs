@@ -11,7 +11,7 @@ namespace Vitesse.Json
         /// The array is requested with the required flag set to true, and each element must convert
         /// to uint or the cast throws.
         /// </summary>
-        public static ApiList<uint> FromJsonAsync(JObject o)
+        public static ApiList<uint> FromJson(JObject o)
         {
             var omitted = new ApiList<uint>();
             var jomitted = JsonParser.GetArray(o, keyJson_omitted, null, true);

@@ -24,7 +24,7 @@ namespace Vitesse.SsrcApiAsync
                 JObject o = (JObject)JToken.ReadFrom
                             (new Newtonsoft.Json.JsonTextReader(new StreamReader(s)));
 
-                return new ApiListResult<uint>(JsonSkatersOmitted.FromJsonAsync(o));
+                return new ApiListResult<uint>(JsonSkatersOmitted.FromJson(o));
             }
             catch (Exception e)
             {
