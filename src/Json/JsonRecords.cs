@@ -55,7 +55,7 @@ namespace Vitesse.Json
 			string location = JsonParser.GetString(o, keyJson_location, fallback: "");
 			RecordHolder skater = null;
 			// The skater block is optional; a record without one keeps a null holder.
-			if ((JToken)o[keyJson_skater] != null)
+			if (o[keyJson_skater] != null)
 			{
 				skater = RecordHolderFromJson(o[keyJson_skater]);
 			}
