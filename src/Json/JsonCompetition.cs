@@ -227,7 +227,7 @@ namespace Vitesse.Json
         // Given name of the skater
         string given = JsonParser.GetString( skater, keyJson_givenname, null, "" );
         // Suffix of the skater's name
-        string display = JsonParser.GetString( skater, keyJson_suffix, null, "" );
+        string suffix = JsonParser.GetString( skater, keyJson_suffix, null, "" );
         // Date of birth of the skater
         DateTime? dob = JsonParser.GetDate( skater, keyJson_dob, null, false );
         // Name of the club to be displayed with the skater
@@ -250,7 +250,7 @@ namespace Vitesse.Json
 
         Competition.Skaters.Participant participant;
         Data.Skaters.SkaterListEntry sInfo = Data.Skaters.SkaterList.GetInstance()[id];
-        Competition.Skaters.Participant.ParticipantInfo skaterInfo = new Competition.Skaters.Participant.ParticipantInfo( family, given, display, ioc, dob, ssrcOverride, sInfo, club );
+        Competition.Skaters.Participant.ParticipantInfo skaterInfo = new Competition.Skaters.Participant.ParticipantInfo( family, given, suffix, ioc, dob, ssrcOverride, sInfo, club );
 
         // A skater found in the skater list is built from that entry, so the "male" value in the
         // file is read but only used for skaters not in the list.
