@@ -65,16 +65,16 @@ namespace Vitesse.Reports.PDF
 
             // This is false for the first section written and true afterwards, so the men start on
             // a new page only when a women section came before them.
-            bool firstGender = false;
+            bool reportHeader = false;
             if (this.Competition.Participants.Ladies.Count > 0)
             {
-                this.WriteGenderBests(lang["women"], this.Competition.Participants.Ladies, firstGender);
-                firstGender = true;
+                this.WriteGenderBests(lang["women"], this.Competition.Participants.Ladies, reportHeader);
+                reportHeader = true;
             }
 
             if (this.Competition.Participants.Men.Count > 0)
             {
-                this.WriteGenderBests(lang["men"], this.Competition.Participants.Men, firstGender);
+                this.WriteGenderBests(lang["men"], this.Competition.Participants.Men, reportHeader);
             }
         }
 

@@ -47,17 +47,17 @@ namespace Vitesse.Reports.PDF
 
 		protected override void WriteReport()
 		{
-			// Despite its name, this flag is true only after the first race, so every race except
+			// This flag is true only after the first race, so every race except
 			// the first starts on a new page.
-			bool first = false;
+			bool reportHeader = false;
 			foreach (Race r in Races)
 			{
-				if (first)
+				if (reportHeader)
 				{
 					NewPage(false, true);
 				}
 				WriteRace(r, false);
-				first = true;
+				reportHeader = true;
 			}
 		}
 
