@@ -587,18 +587,18 @@ namespace Vitesse.Reports.PDF
 			iTextSharp.text.Font fc = (PrintColor && positionFormat.Item3) ? GetFont(8f, (int)FontStyle.Normal, Color.White) : f;
 
 			string position = positionFormat.Item1;
-			int borderWithSeparatorHeight = last ? 2 : 0;
-			float borderWithSeparatorWidth = 3.0F;
+			int border = last ? 2 : 0;
+			float padBottom = 3.0F;
 
 			Tuple<string, string, string, string, string> skaterInfo = SkaterInfo(skater);
 
-			WriteTextCell(t, position, fc, 1, 1, 1, 4, 0f, 0f, 0f, borderWithSeparatorWidth, borderWithSeparatorHeight, 0f, null, positionFormat.Item2);
-			WriteTextCell(t, skaterInfo.Item1, f, 1, 1, 0, 4, 0f, 0f, 0f, borderWithSeparatorWidth, borderWithSeparatorHeight, 0f, null);
-			WriteTextCell(t, skaterInfo.Item2, f, 1, 1, 0, 4, 0f, 0f, 0f, borderWithSeparatorWidth, borderWithSeparatorHeight, 0f, null);
-			WriteTextCell(t, skaterInfo.Item3, f, 1, 1, 0, 4, 0f, 0f, 0f, borderWithSeparatorWidth, borderWithSeparatorHeight, 0f, null);
+			WriteTextCell(t, position, fc, 1, 1, 1, 4, 0f, 0f, 0f, padBottom, border, 0f, null, positionFormat.Item2);
+			WriteTextCell(t, skaterInfo.Item1, f, 1, 1, 0, 4, 0f, 0f, 0f, padBottom, border, 0f, null);
+			WriteTextCell(t, skaterInfo.Item2, f, 1, 1, 0, 4, 0f, 0f, 0f, padBottom, border, 0f, null);
+			WriteTextCell(t, skaterInfo.Item3, f, 1, 1, 0, 4, 0f, 0f, 0f, padBottom, border, 0f, null);
 			// The last cell ORs 8 into the border value, adding an extra border on top of the
 			// separator border.
-			WriteTextCell(t, skaterInfo.Item4, f, 1, 1, 0, 4, 0f, 0f, 0f, borderWithSeparatorWidth, borderWithSeparatorHeight | 8);
+			WriteTextCell(t, skaterInfo.Item4, f, 1, 1, 0, 4, 0f, 0f, 0f, padBottom, border | 8);
 		}
 
 		private Tuple<string, string> TeamInfo(Team team)
