@@ -136,7 +136,7 @@ namespace Vitesse
 			RecentFiles = new RecentFiles();
 			// Settings keys RecentFile1 up to this limit must exist, because the settings indexer
 			// is used with those names.
-			recentFilesMax = System.Math.Min(recentFilesMax, 5); // UI limit
+			recentFilesMax = System.Math.Min(recentFilesMax, RecentFiles.MaxFiles); // UI limit
 			RecentFilesLoad(defaults);
 		}
 
