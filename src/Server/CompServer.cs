@@ -244,9 +244,9 @@ namespace Vitesse.Server
         /// Races and participants are pushed as changes; the callers decide when something has
         /// changed.
         /// </summary>
-        public void RaceUpdated(IEnumerable<Race> race)
+        public void RaceUpdated(IEnumerable<Race> races)
         {
-            RaceTxAll(race);
+            RaceTxAll(races);
         }
 
         public void RaceDeleted(ushort id)
