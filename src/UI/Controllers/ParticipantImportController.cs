@@ -115,14 +115,14 @@ namespace Vitesse.UI.Controllers
                 {
                     // ShowRaceNumber reads the global format, so it is captured before the format
                     // is replaced, to tell whether the race number column appears or disappears.
-                    bool r = ShowRaceNumber;
+                    bool prevShowRaceNumber = ShowRaceNumber;
                     f.ParticipantsFormat = value;
                     Matches.Format = value;
                     // The new format's name order overrides whatever the user last picked by hand.
                     FamilyNameFirstPrev = value.FamilyNameFirst;
                     OnPropertyChanged("ImportFormat");
                     OnPropertyChanged("FamilyNameFirst");
-                    if (r != ShowRaceNumber)
+                    if (prevShowRaceNumber != ShowRaceNumber)
                     {
                         OnPropertyChanged("ShowRaceNumber");
                         // The grid column is toggled directly because it is not bound to

@@ -107,7 +107,7 @@ namespace Vitesse.UI.Controllers
                 {
                     // The old column state is read before the format changes, so the grid is
                     // updated only when the race number column actually appears or disappears.
-                    bool prevShowOrder = ShowRaceNumber;
+                    bool prevShowRaceNumber = ShowRaceNumber;
                     loc_formats.RacesFormat = value;
                     Matches.Format = value;
                     // A new format brings its own name order, which replaces the remembered
@@ -115,7 +115,7 @@ namespace Vitesse.UI.Controllers
                     FamilyNameFirstPrev = value.FamilyNameFirst;
                     OnPropertyChanged("ImportFormat");
                     OnPropertyChanged("FamilyNameFirst");
-                    if (prevShowOrder != ShowRaceNumber)
+                    if (prevShowRaceNumber != ShowRaceNumber)
                     {
                         OnPropertyChanged("ShowRaceNumber");
                         Control.Imports.GridShowRaceNumber(ShowRaceNumber);
