@@ -265,12 +265,12 @@ namespace Vitesse.UI.Controllers
         /// </summary>
         private void ImportsClear_Execute(object p)
         {
-            bool append = false;
+            bool clearMatches = false;
             if (p is bool)
             {
-                append = (bool)p;
+                clearMatches = (bool)p;
             }
-            if (append)
+            if (clearMatches)
             {
                 Matches.ClearMatches();
             }
