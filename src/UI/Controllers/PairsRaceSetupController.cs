@@ -166,7 +166,7 @@ namespace Vitesse.UI.Controllers
             if (backup != null && backup.HasChanges)
             {
                 bool result = false;
-                MessageBoxResult response = MessageBox.Show((Window)Control, "Save changes to " + Race.Name + "?", "Save Changes", MessageBoxButton.YesNoCancel, MessageBoxImage.Question, MessageBoxResult.Cancel);
+                MessageBoxResult response = MessageBox.Show(Control, "Save changes to " + Race.Name + "?", "Save Changes", MessageBoxButton.YesNoCancel, MessageBoxImage.Question, MessageBoxResult.Cancel);
                 if (response == MessageBoxResult.Yes)
                 {
                     RevisedUpdate();
