@@ -19,11 +19,8 @@ namespace Vitesse.SsrcApi
 
         protected override RecordsResult RecordsFromJson(JObject o)
         {
-            TRResult result;
             Records records = GetRecords(o);
-            result = new TRResult(JsonParser.GetUShort(o, keyJson_track, "track ID"), records);
-
-            return result;
+            return new TRResult(JsonParser.GetUShort(o, keyJson_track, "track ID"), records);
         }
     }
 

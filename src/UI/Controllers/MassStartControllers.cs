@@ -232,11 +232,7 @@ namespace Vitesse.UI.Controllers
 
         public object SkaterForIndex(MassStartDrawGrid.SelectedRacerIndex index)
         {
-            object o = null;
-
-            o = Race.StartPositions[index.Row + 1].Racer.Skater;
-
-            return o;
+            return Race.StartPositions[index.Row + 1].Racer.Skater;
         }
 
         public bool RenumberAllowed(object dataItem, ushort newValue)
