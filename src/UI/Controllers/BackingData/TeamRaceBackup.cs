@@ -33,7 +33,7 @@ namespace Vitesse.UI.Controllers.BackingData
                 Number = original.Number;
                 Name = original.Name;
                 foreach (TeamSkater skater in original.Skaters)
-                    Skaters[skater.Position] = (skater.Skater != null) ? skater.Skater.Participant.Id : 0;
+                    Skaters[skater.Position] = (skater.Skater != null) ? skater.Skater.Participant.Id : NoSkater;
             }
 
             /// <summary>
@@ -46,7 +46,7 @@ namespace Vitesse.UI.Controllers.BackingData
                 int count = 0;
                 foreach (TeamSkater skater in team.Skaters)
                 {
-                    uint skaterId = (skater.Skater != null) ? skater.Skater.Participant.Id : 0;
+                    uint skaterId = (skater.Skater != null) ? skater.Skater.Participant.Id : NoSkater;
                     if (!Skaters.ContainsKey(skater.Position) || Skaters[skater.Position] != skaterId) return false;
                     count++;
                 }
