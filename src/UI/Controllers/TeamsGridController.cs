@@ -90,10 +90,10 @@ namespace Vitesse.UI.Controllers
     /// </summary>
     private void Add()
     {
-      // NumberAssign(0) picks the team number. The empty string leaves the team unnamed until the
-      // user or an auto-name command sets one.
+      // NumberAssign(NumberUnassigned) picks the team number. The empty string leaves the team
+      // unnamed until the user or an auto-name command sets one.
       Race.Teams.Add(new Team(Race,
-                              Race.Teams.NumberAssign(0),
+                              Race.Teams.NumberAssign(Teams.NumberUnassigned),
                               ""));
     }
 
