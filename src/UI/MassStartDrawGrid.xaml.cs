@@ -75,10 +75,10 @@ namespace Vitesse.UI {
         }
         
         private static void OnBigFontsSettingChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e) {
-            var genderSubnavBar = (MassStartDrawGrid)sender;
+            var drawGrid = (MassStartDrawGrid)sender;
             var settingName = (string)e.NewValue;
             if (settingName != string.Empty) {
-                genderSubnavBar.BigFontsButton.IsChecked = (bool)Vitesse.Properties.Settings.Default[settingName];
+                drawGrid.BigFontsButton.IsChecked = (bool)Vitesse.Properties.Settings.Default[settingName];
             }
         }
 
@@ -313,18 +313,18 @@ namespace Vitesse.UI {
         /// </summary>
         private SelectedRacerIndex GetDropRacer(DependencyObject source) {
             int index = NullIndex;
-            var racerName = "";
+            var fieldName = "";
             if (source != null) {
                 var rowPresenter = Utilities.GetAncestorFromType(source, typeof(DataRecordPresenter), true) as DataRecordPresenter;
                 if (rowPresenter != null) {
                     index = rowPresenter.Record.Index;
                     var cellPresenter = Utilities.GetAncestorFromType(source, typeof(CellValuePresenter), true) as CellValuePresenter;
                     if (cellPresenter != null) {
-                        racerName = ((FieldItem)cellPresenter.Field).Name;
+                        fieldName = ((FieldItem)cellPresenter.Field).Name;
                     }
                 }
             }
-            if (index != NullIndex && racerName.Equals(fieldKey_Racer)) {
+            if (index != NullIndex && fieldName.Equals(fieldKey_Racer)) {
                 return new SelectedRacerIndex(index);
             }
             return null;

@@ -102,9 +102,9 @@ namespace Vitesse.UI {
 		/// BigFontsButton_BigFontsChanged.
 		/// </summary>
 		private static void OnBigFontsChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e) {
-			RaceParticipantsGrid racePersonnelGrid = (RaceParticipantsGrid)sender;
+			RaceParticipantsGrid participantsGrid = (RaceParticipantsGrid)sender;
 			if ((bool)e.NewValue)
-				racePersonnelGrid.BigFontsButton.IsChecked = Settings.Default.RaceParticipantsBigFonts;
+				participantsGrid.BigFontsButton.IsChecked = Settings.Default.RaceParticipantsBigFonts;
 		}
 
 		public Style GridStyle {
@@ -114,9 +114,9 @@ namespace Vitesse.UI {
 		public static readonly DependencyProperty GridStyleProperty = DependencyProperty.Register("GridStyle", typeof(Style), typeof(RaceParticipantsGrid), new FrameworkPropertyMetadata(null, new PropertyChangedCallback(OnGridStyleChanged)));
 
 		private static void OnGridStyleChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e) {
-			RaceParticipantsGrid racePersonnelGrid = sender as RaceParticipantsGrid;
-			if (racePersonnelGrid != null)
-				racePersonnelGrid.Grid.FieldLayoutSettings.DataRecordCellAreaStyle = (Style)e.NewValue;
+			RaceParticipantsGrid participantsGrid = sender as RaceParticipantsGrid;
+			if (participantsGrid != null)
+				participantsGrid.Grid.FieldLayoutSettings.DataRecordCellAreaStyle = (Style)e.NewValue;
 		}
 
 		private void Grid_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e) {
