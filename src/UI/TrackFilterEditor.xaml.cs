@@ -49,23 +49,23 @@ namespace Vitesse.UI
         private void Add()
         {
             // Without a TrackFilterEditorController as DataContext, the buttons do nothing.
-            var lsec = this.DataContext as TrackFilterEditorController;
-            if (!(lsec is null) && lsec.AddCommand.CanExecute(null))
+            var controller = this.DataContext as TrackFilterEditorController;
+            if (!(controller is null) && controller.AddCommand.CanExecute(null))
             {
-                lsec.AddCommand.Execute(null);
+                controller.AddCommand.Execute(null);
             }
         }
 
         private void Delete()
         {
-            var lsec = this.DataContext as TrackFilterEditorController;
-            if (!(lsec is null))
+            var controller = this.DataContext as TrackFilterEditorController;
+            if (!(controller is null))
             {
                 // The same list goes to CanExecute and Execute, so both see one selection.
                 var selected = this.SelectedTracks;
-                if (lsec.DeleteCommand.CanExecute(selected))
+                if (controller.DeleteCommand.CanExecute(selected))
                 {
-                    lsec.DeleteCommand.Execute(selected);
+                    controller.DeleteCommand.Execute(selected);
                 }
             }
         }
