@@ -72,7 +72,7 @@ namespace Vitesse.UI
             // Grid is only assigned by InitializeComponent, so it is null before that runs.
             if (Grid != null)
             {
-                FieldItem field = (FieldItem)Grid.DefaultFieldLayout.Fields["RaceNumber"];
+                FieldItem field = Grid.DefaultFieldLayout.Fields["RaceNumber"];
                 field.Visibility = show ? Visibility.Visible : Visibility.Collapsed;
             }
         }

@@ -320,7 +320,7 @@ namespace Vitesse.UI {
                     index = rowPresenter.Record.Index;
                     var cellPresenter = Utilities.GetAncestorFromType(source, typeof(CellValuePresenter), true) as CellValuePresenter;
                     if (cellPresenter != null) {
-                        fieldName = ((FieldItem)cellPresenter.Field).Name;
+                        fieldName = cellPresenter.Field.Name;
                     }
                 }
             }

@@ -30,7 +30,7 @@ namespace Vitesse.UI
 		/// </summary>
 		public void GridShowRaceNumber(bool show) {
 			if(Grid != null) {
-				((FieldItem)Grid.DefaultFieldLayout.Fields["RaceNumber"]).Visibility = show ? Visibility.Visible : Visibility.Collapsed;
+				Grid.DefaultFieldLayout.Fields["RaceNumber"].Visibility = show ? Visibility.Visible : Visibility.Collapsed;
 			}
 		}
 		

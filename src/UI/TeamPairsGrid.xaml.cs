@@ -141,14 +141,14 @@ namespace Vitesse.UI
 			/// </summary>
 			public SelectedRacersRange(SelectedCellCollection cells)
 			{
-				Lane = ((FieldItem)cells[0].Field).Name.Equals(fieldKey_Finishing) ? 1 : 2;
-				StartRow = ((Record)cells[0].Record).Index;
-				EndRow = ((Record)cells[0].Record).Index;
+				Lane = cells[0].Field.Name.Equals(fieldKey_Finishing) ? 1 : 2;
+				StartRow = cells[0].Record.Index;
+				EndRow = cells[0].Record.Index;
 
 				foreach (Cell cell in cells)
 				{
-					StartRow = Math.Min(StartRow, ((Record)cell.Record).Index);
-					EndRow = Math.Max(EndRow, ((Record)cell.Record).Index);
+					StartRow = Math.Min(StartRow, cell.Record.Index);
+					EndRow = Math.Max(EndRow, cell.Record.Index);
 				}
 			}
 
@@ -395,7 +395,7 @@ namespace Vitesse.UI
 					CellValuePresenter cellPresenter = Utilities.GetAncestorFromType(source, typeof(CellValuePresenter), true) as CellValuePresenter;
 					if (cellPresenter != null)
 					{
-						drop_fieldKey = ((FieldItem)cellPresenter.Field).Name;
+						drop_fieldKey = cellPresenter.Field.Name;
 					}
 				}
 			}
