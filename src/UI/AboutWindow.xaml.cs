@@ -1,4 +1,3 @@
-using System.Reflection;
 using System.Windows;
 
 namespace Vitesse.UI
@@ -16,9 +15,6 @@ namespace Vitesse.UI
             AppTitle.Text = "Vitesse - Competition Manager";
             Company.Text = "BraveTia.com";
             Copyright.Text = "Copyright © 2024 - John SelviTra";
-
-            Assembly executingAssembly = Assembly.GetExecutingAssembly();
-            AssemblyName assemblyName = executingAssembly.GetName();
 
             // The version text comes from Vitesse.Version.Current(); the window sizes to its
             // content, so a longer string widens the box.
