@@ -39,8 +39,6 @@ namespace Vitesse.Reports.XLS
         {
             base.Write();
 
-            // Row starts at 0, so the race name is written to row 0, which EPPlus rejects as a
-            // cell address.
             Row += WriteHeader(Row);
 
             foreach (var position in Race.StartPositions)

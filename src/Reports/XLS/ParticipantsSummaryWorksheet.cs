@@ -183,7 +183,7 @@ namespace Vitesse.Reports.XLS
          StyleCell  ( row, 1, new CellStyle( size: 14, bold: true ) );
 
          ++row;
-         // A count of zero also takes the plural word, since only counts above one are tested.
+         // A count of zero also takes the singular word, since only counts above one are tested.
          WriteCell  ( row, 1, Skaters.Count.ToString() + " " + (Skaters.Count > 1 ? lang["skaters"] : lang["skater"]) );
 
          // Write the row of dates over the race columns

@@ -370,7 +370,7 @@ namespace Vitesse.Competition.Races.PairsRace
 			}
 
 			// Leftovers go to the earliest groups: an odd skater first, then one pair per group;
-			// e.g. 11 skaters, 2 groups: 5 and 6... first 4+1 then +2, giving 7 and 4.
+			// e.g. 11 skaters, 2 groups: 4 each, then +1 and +2, giving 5 and 6.
 			if (skaterCount > 0)
 			{
 				int q = 0;
