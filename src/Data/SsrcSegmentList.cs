@@ -113,23 +113,18 @@ namespace Vitesse.Data
 			if ( !done )
 			{
 				ssrcRequest = SsrcUpdateRequestAlloc();
-				// If the add fails the state is reset and the completion is reported.
+				// If the add fails the run ends below: the state is reset and the error reported.
 				if ( !queue.Add( ssrcRequest ) )
 				{
-					ssrcRequest = null;
-					dispatcher = null;
-					ReqInfo = null;
-					SegOffset = 0;
-					queue = null;
-					OnCompleted( new ApiError( ApiError.ErrorType.General, "API queue add failed" ) );
-					completedCallback = null;
+					error = new ApiError( ApiError.ErrorType.General, "API queue add failed" );
+					done = true;
 				}
 				else
 				{
 					queue.Start();
 				}
 			}
-			else
+			if ( done )
 			{
 				// Reset state before the callback so the callback may start a new update.
 				ssrcRequest = null;
