@@ -52,7 +52,8 @@ namespace Vitesse.Tests
                 { ""id"": 2002, ""fn"": ""de Groot"", ""gn"": ""Kees"", ""cn"": ""NED"", ""g"": ""m"" },
                 { ""id"": 2003, ""fn"": ""Muller"", ""gn"": ""Hans"", ""cn"": ""GER"", ""g"": ""m"" },
                 { ""id"": 2004, ""fn"": ""Olsen"", ""gn"": ""Erik"", ""cn"": ""NOR"", ""g"": ""m"" },
-                { ""id"": 2005, ""fn"": ""Brown"", ""gn"": ""Tom"", ""cn"": ""CAN"", ""g"": ""m"" } ] }")));
+                { ""id"": 2005, ""fn"": ""Brown"", ""gn"": ""Tom"", ""cn"": ""CAN"", ""g"": ""m"" },
+                { ""id"": 2006, ""fn"": ""Kok"", ""gn"": ""Dora"", ""cn"": ""NED"", ""g"": ""m"" } ] }")));
         }
     }
 

@@ -174,6 +174,11 @@ namespace Vitesse.Tests
             Assert.Equal(new[] { "1001 7 Thialf", "1002 5 ", "1004 6 ", "2001 105 " }, c.Participants.Select(Entry).OrderBy(s => s));
             var clash = c.Participants.DuplicateNumbers.Single();
             Assert.Equal((5u, 1001u), (clash.Key, clash.Value.Participants.Single().Id));
+            // A row narrowed to one skater by country or by age class leaves a skater that another
+            // row already holds to that row.
+            var again = new ImportedParticipants(NewCompetition());
+            again.Paste("1\tSmith Beth\tUSA\tL\t\n2\tSmith Beth\tUSA\tL\t\n3\tKok Dora\tNED\tL\t\n4\tKok Dora\tNED\tL\t\n");
+            Assert.Equal((4, 2), (again.Count, again.MatchedCount));
         }
 
         [Fact]

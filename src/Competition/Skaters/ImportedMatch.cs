@@ -334,10 +334,6 @@ namespace Vitesse.Competition.Skaters
             {
                 var skater = iocMatch.First();
 
-                // Assigning Match directly first bypasses the already-matched check in MatchSet,
-                // so this row takes the skater even when another row holds it; the following
-                // MatchSet call then sees no change and returns true.
-                Match = skater;
                 MatchSet(skater, alreadyMatched, true);
             }
             // Choose best date match from all or ioc groups.
@@ -429,9 +425,6 @@ namespace Vitesse.Competition.Skaters
             // Break & Update match from winner of tie
             if (bestMatch != null)
             {
-                // Same pattern as in SelectBest: setting Match first takes the skater even if
-                // another row holds it, and MatchSet then finds nothing to change.
-                Match = bestMatch;
                 MatchSet(bestMatch, alreadyMatched, true);
             }
         }
