@@ -34,8 +34,8 @@ namespace Vitesse.Lib {
             dlg.CheckPathExists  = true;
             dlg.CheckFileExists  = true;
             bool? response       = dlg.ShowDialog(owner);
-            // When the dialog is cancelled, Reader and the remembered folder and filter stay
-            // unchanged.
+            // When the dialog is cancelled, no reader is returned and the remembered folder and
+            // filter stay unchanged.
             if (response == true) {
                 filename = dlg.FileName;
                 Reader   = new StreamReader(filename);
@@ -47,7 +47,7 @@ namespace Vitesse.Lib {
         }
 
         public void ReaderClose() {
-            if (Reader != null) { Reader.Close(); }
+            if (Reader != null) { Reader.Close(); Reader = null; }
         }
     }
 }
